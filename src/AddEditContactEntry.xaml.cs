@@ -303,7 +303,7 @@ namespace LorneDex
                     if (!string.IsNullOrEmpty(value) && 0 != String.Compare("-", value) && !CheckValidSpeedDial(iIndex))
                     {
                         string sFormat = "Speed dial {0} already in use. Override?";
-                        if (System.Windows.MessageBox.Show( string.Format(sFormat, iIndex), Resources.sResOwerrideConfirm, System.Windows.MessageBoxButton.YesNo )
+                        if (System.Windows.MessageBox.Show( string.Format(sFormat, iIndex), Properties.Resources.sResOwerrideConfirm, System.Windows.MessageBoxButton.YesNo )
                             == System.Windows.MessageBoxResult.No)
                         {
                             ComboBox cb = (ComboBox)sender;

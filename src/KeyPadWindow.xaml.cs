@@ -24,9 +24,9 @@ namespace LorneDex
             InitializeComponent();
             _boxEngineObj = boxEngineObj;
             _enPhoneTYpe = tp;
-            // Handset mode hides the Flash button, so hook-flash can only be sent for the other
+            // VoIP mode hides the Flash button, so hook-flash can only be sent for the other
             // phone types.
-            if (_enPhoneTYpe == DialerPhoneType.enHandset)
+            if (_enPhoneTYpe == DialerPhoneType.enVoIP)
             {
                 btnFlashLightning.Visibility = System.Windows.Visibility.Hidden;
             }
