@@ -1,5 +1,3 @@
-using LorneDex.CustomElements;
-using LorneDex.Intercom.IP.App2000;
 using LorneDexTelnet;
 using log4net;
 using SerialPortListener.Serial;
@@ -530,7 +528,7 @@ namespace LorneDex
 
                 _ConnectionObj.PhoneType = item.PhoneType;
 
-                if (item.ConnectionMethod == ConnectionMethod.enEthernet)
+                if (item.ConnectionMethod == DialerConnectionMethod.enTelnetIP)
                 {
                     if (item.ConnectionIP == "0.0.0.0")
                     {
@@ -685,7 +683,7 @@ namespace LorneDex
                     }
                 }
 
-                if (_ConnectionObj.ConnectionMethod == ConnectionMethod.enEthernet)
+                if (_ConnectionObj.ConnectionMethod == DialerConnectionMethod.enTelnetIP)
                 {
                     if (_Socket.Connected)
                     {
@@ -788,10 +786,11 @@ namespace LorneDex
                 sb.Append(arrString[i]);
             }
 
-            // Remove extra spaces
+            // Remove extra spaces. A line end becomes a space, so a value that ends in E is not
+            // glued to the prompt and read as the "E=>" prompt.
             sResultMsg = sb.ToString();
             sResultMsg = sResultMsg.Replace("\r", "");
-            sResultMsg = sResultMsg.Replace("\n", "");
+            sResultMsg = sResultMsg.Replace("\n", " ");
             sResultMsg = sResultMsg.Trim(new Char[] { ' ' });
 
             string sKeyWord = "=>";

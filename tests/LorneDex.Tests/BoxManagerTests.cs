@@ -1,0 +1,122 @@
+using System.Collections.Concurrent;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using Xunit;
+
+namespace LorneDex.Tests
+{
+    public class BoxManagerTests
+    {
+        readonly BlockingCollection<TimpanogosManagerEventArgs> _online = new BlockingCollection<TimpanogosManagerEventArgs>();
+        readonly BlockingCollection<TimpanogosManagerEventArgs> _states = new BlockingCollection<TimpanogosManagerEventArgs>();
+        readonly BlockingCollection<TimpanogosManagerEventArgs> _errors = new BlockingCollection<TimpanogosManagerEventArgs>();
+        readonly BlockingCollection<BoxSpecialNotificationsEventArgs> _notes = new BlockingCollection<BoxSpecialNotificationsEventArgs>();
+        readonly TimpanogosBoxManager _manager = new TimpanogosBoxManager();
+        readonly FakeBox _box = new FakeBox();
+
+        public BoxManagerTests()
+        {
+            _manager._onlineStateChanged += (s, e) => _online.Add(e);
+            _manager._messageReceived += (s, e) => _states.Add(e);
+            _manager._errorMessageReceived += (s, e) => _errors.Add(e);
+            _manager._specialNotificationReceived += (s, e) => _notes.Add(e);
+        }
+
+        void Connect(Connections connection)
+        {
+            Assert.True(_manager._Socket_Connect(connection));
+            Assert.Equal(new[] { "admin", "secret" }, _box.AcceptAndLogin());
+            Assert.True(FakeBox.Next(_online).bOnline);
+            _manager.AddNewLine(5);
+        }
+
+        AppDialerState StateAfter(string sReply)
+        {
+            _box.Reply(sReply);
+            return FakeBox.Next(_states).enAppState;
+        }
+
+        [Fact]
+        public void ConnectLogsInAndSendsCommandsUnderTheConnectionKey()
+        {
+            Connect(FakeBox.Connection(_box.Port, DialerPhoneType.enVoIP, "3"));
+
+            Assert.True(_manager._Socket_SendMessage(CmdProvider.getKeyCallCmd() + " 555"));
+            Assert.Equal("EP UA 3 KEY KEY_CALL 555", _box.ReadLine());
+        }
+
+        [Fact]
+        public void VoipCallStatesFromTheBoxDecideTheAppState()
+        {
+            Connect(FakeBox.Connection(_box.Port));
+
+            // DIAL_TONE ends in E: it must not be read as the "E=>" prompt.
+            Assert.Equal(AppDialerState.enOffHook, StateAfter("EP UA 1 NOTIFICATION STATE_CHANGE X 1;DIAL_TONE"));
+            Assert.Equal(1, _manager.OffHookLinePartyId);
+            Assert.Equal(AppDialerState.enInCall, StateAfter("EP UA 1 NOTIFICATION STATE_CHANGE X 1;RINGING"));
+            Assert.Equal(AppDialerState.enIdle, StateAfter("EP UA 1 NOTIFICATION STATE_CHANGE X 1;IDLE"));
+        }
+
+        [Fact]
+        public void TelcoHookAndRingDecideTheAppState()
+        {
+            Connect(FakeBox.Connection(_box.Port, DialerPhoneType.enTelco));
+
+            Assert.Equal(AppDialerState.enOffHook, StateAfter("EP TELCO_RX 1 NOTIFICATION HOOK 1"));
+            Assert.Equal(AppDialerState.enIdle, StateAfter("EP TELCO_RX 1 NOTIFICATION HOOK 0"));
+            Assert.Equal(AppDialerState.enInCall, StateAfter("EP TELCO_RX 1 NOTIFICATION RING 1"));
+            Assert.Equal(AppDialerState.enInCall, StateAfter("EP TELCO_RX 1 NOTIFICATION HOOK 1"));
+        }
+
+        [Fact]
+        public void NotificationsReachTheirListeners()
+        {
+            Connections connection = FakeBox.Connection(_box.Port);
+            connection.MuteActiveNotification = "EP MIC LEVEL MUTE ON";
+            _manager.SpeakerGroupName = "SPK";
+            Connect(connection);
+
+            _box.Reply("EP MIC LEVEL MUTE ON");
+            Assert.Equal(BoxSpecialNotifications.enMicMuted, FakeBox.Next(_notes).enBoxSpecialNotifications);
+            _box.Reply("EP UA 1 KEY KEY_DO_NOT_DISTURB 2");
+            Assert.Equal(BoxSpecialNotifications.enDNDReject, FakeBox.Next(_notes).enBoxSpecialNotifications);
+            _box.Reply("EP SPK LEVEL GAIN 12");
+            BoxSpecialNotificationsEventArgs volume = FakeBox.Next(_notes);
+            Assert.Equal(BoxSpecialNotifications.enVolumeUp, volume.enBoxSpecialNotifications);
+            Assert.Equal("12", volume.sMessage.Split(' ')[3]);
+
+            // A reply for another endpoint is ignored; the next one is the first to arrive.
+            _box.Reply("EP UA 2 INQUIRE_RESULT CFW_STATUS ACTIVE;CFW-UNCONDITIONAL;sip:300");
+            _box.Reply("EP UA 1 INQUIRE_RESULT CFW_STATUS ACTIVE;CFW-BUSY;sip:200");
+            TimpanogosManagerEventArgs e = FakeBox.Next(_states);
+            Assert.Equal(CallForwardingType.enOnBusy, e.lineInfo.EnCallForwardingType);
+            Assert.Equal("200", e.lineInfo.CallForwardingNumber);
+            Assert.True(e.bCallFrwrdNotification);
+        }
+
+        [Fact]
+        public void ConnectingWithoutCredentialsSendsNothing()
+        {
+            Connections connection = FakeBox.Connection(_box.Port);
+            connection.DevicePassword = string.Empty;
+
+            Assert.False(_manager._Socket_Connect(connection));
+            Thread.Sleep(200);
+            Assert.False(_box.HasCaller);
+            Assert.False(_manager._Socket_SendMessage("EP UA 1 KEY KEY_CALL"));
+        }
+
+        [Fact]
+        public void ARefusedConnectionIsReported()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int iPort = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+
+            Assert.True(_manager._Socket_Connect(FakeBox.Connection(iPort)));
+            Assert.False(string.IsNullOrEmpty(FakeBox.Next(_errors).sMessage));
+        }
+    }
+}
