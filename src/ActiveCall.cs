@@ -168,7 +168,7 @@ namespace LorneDex
         {
             lock (_enLinePartyStateLocker)
             {
-                if (_enLinePartyState != LinePartyState.enBO &&
+                if (_enLinePartyState != LinePartyState.enIDLE &&
                    _enLinePartyState != LinePartyState.enNOTINITIALIZED &&
                     _enLinePartyState != LinePartyState.enDIAL_TONE &&
                     _enLinePartyState != LinePartyState.enDIALING &&

@@ -192,7 +192,7 @@ namespace LorneDex
 
                                 case "ConnectionMethod":
                                     if (cons != null)
-                                        cons.ConnectionMethod = String.Equals(reader.ReadString(), "enSerial") ? DialerConnectionMethod.enSerial : DialerConnectionMethod.enNetwork;
+                                        cons.ConnectionMethod = String.Equals(reader.ReadString(), "enSerial") ? DialerConnectionMethod.enSerial : DialerConnectionMethod.enTelnetIP;
                                     break;
 
                                 case "PhoneType":
