@@ -7,7 +7,6 @@ using System.Windows.Media;
 using log4net;
 using System.Drawing;
 using System.Windows.Shapes;
-using LorneDex.BusinessObject;
 using LorneDex.UserControls;
 using Rectangle = System.Windows.Shapes.Rectangle;
 using Label = System.Windows.Controls.Label;

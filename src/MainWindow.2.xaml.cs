@@ -624,7 +624,7 @@ namespace LorneDex {
 
                                 // A custom action still pending in the box manager is left by
                                 // switching its UI state off.
-                                if (this._BoxManager.EnCustomUserUIaction != CustomUserUIactions.enNone)
+                                if (this._BoxManager.EnCustomUserUIaction != CustomUserUIactions.enNoneAction)
                                 {
                                     this.TransitToCustomUIstate(false, this._BoxManager.EnCustomUserUIaction);
 

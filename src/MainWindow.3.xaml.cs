@@ -17,9 +17,6 @@ using System.ComponentModel;
 
 using Microsoft.Win32;
 
-using LorneDex.Utilities;
-using SocketManager;
-using SocketManager.IManager;
 using System.Windows.Interop;
 using log4net;
 using System.Windows.Controls.Primitives;
@@ -572,7 +569,7 @@ namespace LorneDex
         private void UpdateIndicator(DialerPhoneType phoneType, bool bOnline, LineRegistryStatus regStatus)
         {
             //Dialer device status indicator
-            if (phoneType == DialerPhoneType.enVoip)
+            if (phoneType == DialerPhoneType.enVoIP)
             {
                 if (bOnline)
                 {

@@ -303,7 +303,7 @@ namespace LorneDex
                 {
                     if (_lstActiveCalls.Count > 0)
                     {
-                        if (_activeConnection.PhoneType == TimpanogosPhoneType.enVoIP)
+                        if (_activeConnection.PhoneType == DialerPhoneType.enVoIP)
                         {
                             // VoIP shows each call's timer inside the list, so the items are
                             // refreshed. Telco has a single line, so only the first call drives
@@ -335,7 +335,7 @@ namespace LorneDex
                     //timer for blink the call forward indicator 
                     if (_Settings.SwitchCallForwardingTitle == true)
                     {
-                        if (_activeConnection.PhoneType == TimpanogosPhoneType.enVoIP && _bIsConnected == true)
+                        if (_activeConnection.PhoneType == DialerPhoneType.enVoIP && _bIsConnected == true)
                         {
                             // The counter counts ticks. At 6 the label shows the forwarding number
                             // and the lit icon, and at 12 it goes back to the room number and

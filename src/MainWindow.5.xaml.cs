@@ -11,13 +11,8 @@ namespace LorneDex {
     using System.Windows.Media;
     using System.Windows.Media.Imaging;
 
-    using LorneDex.Layouts;
-    using LorneDex.Services;
     using LorneDex.View.Dialog;
 
-    using ExclusiveEdition.Models;
-    using ExclusiveEdition.OffHook;
-    using ExclusiveEdition.ViewModels;
     using log4net;
 
     public partial class MainWindow : Window, IComponentConnector, IStyleConnector {
@@ -774,7 +769,7 @@ namespace LorneDex {
                         SetDialerTabActive();
 
                         if (this._activeConnection != null) {
-                            if (this._activeConnection.PhoneType == DialerPhoneType.enVoip) {
+                            if (this._activeConnection.PhoneType == DialerPhoneType.enVoIP) {
                                 SetDialerSipUriPadActive();
                             }
                             else {
@@ -886,7 +881,7 @@ namespace LorneDex {
             // The keypad or SIP selector is offered only on VoIP connections. Its visibility is
             // left unchanged when no connection is active.
             if (_activeConnection != null) {
-                if (this._activeConnection.PhoneType == DialerPhoneType.enVoip) {
+                if (this._activeConnection.PhoneType == DialerPhoneType.enVoIP) {
                     cnvSelectDialerPanel.Visibility = Visibility.Visible;
                 }
                 else {
@@ -918,7 +913,7 @@ namespace LorneDex {
         }
 
         void SetActiveCallTabActive(DialerPhoneType phnType) {
-            if (phnType == DialerPhoneType.enVoip) {
+            if (phnType == DialerPhoneType.enVoIP) {
                 this.cnvConnectionVoip.Visibility = Visibility.Visible;
                 this.cnvConnectionTelco.Visibility = Visibility.Hidden;
             }

@@ -232,7 +232,7 @@ namespace LorneDex {
 					this.ShowCallForwardingCanvas();
 					return;
 				}
-			} else if (this._BoxManager.EnAppState == AppDialerState.enOffHook && this._activeConnection.PhoneType == DialerPhoneType.enViewStation) {
+			} else if (this._BoxManager.EnAppState == AppDialerState.enOffHook && this._activeConnection.PhoneType == DialerPhoneType.enVoIP) {
 				if (this._BoxManager.EnCustomUserUIaction == CustomUserUIactions.enAddFavorites) {
 					this.AddToFavorites();
 					return;
@@ -394,7 +394,7 @@ namespace LorneDex {
 			this.lstviewSettings.SelectedIndex = -1;
 			// During start-up, or when there is no state yet, the start-up canvas is shown instead
 			// of the idle canvas.
-			if (this._BoxManager.EnAppState == AppDialerState.enStartUp || this._BoxManager.EnAppState == AppDialerState.enNoValue) {
+			if (this._BoxManager.EnAppState == AppDialerState.enStartUp || this._BoxManager.EnAppState == AppDialerState.enNotInitialized) {
 				this.ShowStartUpCanvas();
 				return;
 			}
@@ -463,7 +463,7 @@ namespace LorneDex {
 						this.grdSettingsConnections.Visibility = Visibility.Visible;
 						// The active connection is selected in the list only once the app is past
 						// start-up, because _activeConnection is read here.
-						if (this._BoxManager.EnAppState != AppDialerState.enStartUp && this._BoxManager.EnAppState != AppDialerState.enNoValue) {
+						if (this._BoxManager.EnAppState != AppDialerState.enStartUp && this._BoxManager.EnAppState != AppDialerState.enNotInitialized) {
 							this.SetSelectedConnectionItemById(this._activeConnection.Id);
 							return;
 						}

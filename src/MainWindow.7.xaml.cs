@@ -26,7 +26,7 @@ namespace LorneDex
             // While a device session is active (neither starting up nor disconnected), Back only
             // moves between pages; the password and the connection list are neither read nor saved
             // on this path.
-            if (AppDialerState.enStartUp != _BoxManager.EnAppState && AppDialerState.enDisconnected != _BoxManager.EnAppState)
+            if (AppDialerState.enStartUp != _BoxManager.EnAppState && AppDialerState.enNotInitialized != _BoxManager.EnAppState)
             {
                 if (_isInEditConnection)
                 {
@@ -317,7 +317,7 @@ namespace LorneDex
                 tgbtnSettingConnectionType.IsChecked = (1 == Convert.ToInt32(item.ConnectionMethod));
                 tgbtnSettingsPhoneType.IsChecked = (1 == Convert.ToInt32(item.PhoneType));
                 txtbSettingsConnectionName.Text = item.ConnectionName;
-                if (DialerConnectionMethod.enTcpIp == item.ConnectionMethod)
+                if (DialerConnectionMethod.enTelnetIP == item.ConnectionMethod)
                 {
                     txtbSettingsIp.Text = item.ConnectionIP;
                 }
@@ -515,11 +515,11 @@ namespace LorneDex
                 {
                     // Checked means serial port and mobile, which mirrors the 1 == value mapping
                     // used when loading.
-                    connSelected.ConnectionMethod = tgbtnSettingConnectionType.IsChecked.Value ? DialerConnectionMethod.enSerialPort : DialerConnectionMethod.enTcpIp;
+                    connSelected.ConnectionMethod = tgbtnSettingConnectionType.IsChecked.Value ? DialerConnectionMethod.enSerial : DialerConnectionMethod.enTelnetIP;
 
-                    connSelected.PhoneType = tgbtnSettingsPhoneType.IsChecked.Value ? DialerPhoneType.enMobile : DialerPhoneType.enLand;
+                    connSelected.PhoneType = tgbtnSettingsPhoneType.IsChecked.Value ? DialerPhoneType.enTelco : DialerPhoneType.enVoIP;
                     connSelected.ConnectionName = txtbSettingsConnectionName.Text;
-                    if (DialerConnectionMethod.enTcpIp == connSelected.ConnectionMethod)
+                    if (DialerConnectionMethod.enTelnetIP == connSelected.ConnectionMethod)
                     {
                         connSelected.ConnectionIP = txtbSettingsIp.Text;
                     }

@@ -4,7 +4,6 @@ using System.Threading;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using Net;
 
 namespace LorneDex
 {
@@ -393,7 +392,7 @@ namespace LorneDex
                                     if (call.EnLinePartyState != LinePartyState.enHOLD)
                                     {
                                         // Execute hold on active call
-                                        _BoxManager._Socket_SendMessage(CmdProvider.getKeyHoldCmd(1, DialerPhoneType.enVoIP), nEncapsulateCommaInQuotes: true);
+                                        _BoxManager._Socket_SendMessage(CmdProvider.getKeyHoldCmd(1, DialerPhoneType.enVoIP), bCheckKey: true);
                                         // Waits so the unit can finish the hold before the party
                                         // key arrives. This blocks the UI thread for 200 ms.
                                         Thread.Sleep(200);
@@ -402,12 +401,12 @@ namespace LorneDex
                                 }
                             }
                             // Execute answer on ringing call
-                            _BoxManager._Socket_SendMessage(CmdProvider.getKeyPartyCmd(1, DialerPhoneType.enVoIP) + " " + _activeCallSelectedItem.ID, nEncapsulateCommaInQuotes: true);
+                            _BoxManager._Socket_SendMessage(CmdProvider.getKeyPartyCmd(1, DialerPhoneType.enVoIP) + " " + _activeCallSelectedItem.ID, bCheckKey: true);
                             break;
                         case LinePartyState.enACTIVE:
                             // The hold key acts on the currently active call, so no call ID is
                             // sent.
-                            _BoxManager._Socket_SendMessage(CmdProvider.getKeyHoldCmd(1, DialerPhoneType.enVoIP), nEncapsulateCommaInQuotes: true);
+                            _BoxManager._Socket_SendMessage(CmdProvider.getKeyHoldCmd(1, DialerPhoneType.enVoIP), bCheckKey: true);
                             break;
                         case LinePartyState.enHOLD:
                             // Before resuming, any call that is not on hold is held first, so only
@@ -419,17 +418,17 @@ namespace LorneDex
                                     if (call.EnLinePartyState != LinePartyState.enHOLD)
                                     {
                                         // Execute hold on active call
-                                        _BoxManager._Socket_SendMessage(CmdProvider.getKeyHoldCmd(1, DialerPhoneType.enVoIP), nEncapsulateCommaInQuotes: true);
+                                        _BoxManager._Socket_SendMessage(CmdProvider.getKeyHoldCmd(1, DialerPhoneType.enVoIP), bCheckKey: true);
                                         Thread.Sleep(200);
                                         break;
                                     }
                                 }
                             }
                             // Execute resume on on hold call
-                            _BoxManager._Socket_SendMessage(CmdProvider.getKeyPartyCmd(1, DialerPhoneType.enVoIP) + " " + _activeCallSelectedItem.ID, nEncapsulateCommaInQuotes: true);
+                            _BoxManager._Socket_SendMessage(CmdProvider.getKeyPartyCmd(1, DialerPhoneType.enVoIP) + " " + _activeCallSelectedItem.ID, bCheckKey: true);
                             break;
                         case LinePartyState.enCONFERENCE:
-                            _BoxManager._Socket_SendMessage(CmdProvider.getKeyHoldCmd(1, DialerPhoneType.enVoIP), nEncapsulateCommaInQuotes: true);
+                            _BoxManager._Socket_SendMessage(CmdProvider.getKeyHoldCmd(1, DialerPhoneType.enVoIP), bCheckKey: true);
                             break;
                         case LinePartyState.enCONFERENCE_HOLD:
                             if (_lstActiveCalls.Count > 1)
@@ -439,17 +438,17 @@ namespace LorneDex
                                     if (call.EnLinePartyState != LinePartyState.enHOLD)
                                     {
                                         // Execute hold on active call
-                                        _BoxManager._Socket_SendMessage(CmdProvider.getKeyHoldCmd(1, DialerPhoneType.enVoIP), nEncapsulateCommaInQuotes: true);
+                                        _BoxManager._Socket_SendMessage(CmdProvider.getKeyHoldCmd(1, DialerPhoneType.enVoIP), bCheckKey: true);
                                         Thread.Sleep(200);
                                         break;
                                     }
                                 }
                             }
                             // Execute resume on conference in hold call
-                            _BoxManager._Socket_SendMessage(CmdProvider.getKeyPartyCmd(1, DialerPhoneType.enVoIP) + " " + _activeCallSelectedItem.ID, nEncapsulateCommaInQuotes: true);
+                            _BoxManager._Socket_SendMessage(CmdProvider.getKeyPartyCmd(1, DialerPhoneType.enVoIP) + " " + _activeCallSelectedItem.ID, bCheckKey: true);
                             break;
                         case LinePartyState.enTRANSFERRING_ACTIVE:
-                            _BoxManager._Socket_SendMessage(CmdProvider.getKeyHoldCmd(1, DialerPhoneType.enVoIP), nEncapsulateCommaInQuotes: true);
+                            _BoxManager._Socket_SendMessage(CmdProvider.getKeyHoldCmd(1, DialerPhoneType.enVoIP), bCheckKey: true);
                             break;
                         case LinePartyState.enTRANSFERRING_HOLD:
                             if (_lstActiveCalls.Count > 1)
@@ -459,14 +458,14 @@ namespace LorneDex
                                     if (call.EnLinePartyState != LinePartyState.enHOLD)
                                     {
                                         // Execute hold on active call
-                                        _BoxManager._Socket_SendMessage(CmdProvider.getKeyHoldCmd(1, DialerPhoneType.enVoIP), nEncapsulateCommaInQuotes: true);
+                                        _BoxManager._Socket_SendMessage(CmdProvider.getKeyHoldCmd(1, DialerPhoneType.enVoIP), bCheckKey: true);
                                         Thread.Sleep(200);
                                         break;
                                     }
                                 }
                             }
                             // Execute resume on transferring call in hold
-                            _BoxManager._Socket_SendMessage(CmdProvider.getKeyPartyCmd(1, DialerPhoneType.enVoIP) + " " + _activeCallSelectedItem.ID, nEncapsulateCommaInQuotes: true);
+                            _BoxManager._Socket_SendMessage(CmdProvider.getKeyPartyCmd(1, DialerPhoneType.enVoIP) + " " + _activeCallSelectedItem.ID, bCheckKey: true);
                             break;
                         default:
                             _logger.LogWarningMessage("btnHold click. Don't know how to handle for this state: " + EnumEx.GetDescription(_activeCallSelectedItem.EnLinePartyState));
@@ -493,7 +492,7 @@ namespace LorneDex
                     {
                         case LinePartyState.enINCOMING:
                             // An incoming VoIP call is refused with the reject key and its ID.
-                            _BoxManager._Socket_SendMessage(CmdProvider.getKeyRejectCmd(1, DialerPhoneType.enVoIP) + " " + _activeCallSelectedItem.ID, nEncapsulateCommaInQuotes: true);
+                            _BoxManager._Socket_SendMessage(CmdProvider.getKeyRejectCmd(1, DialerPhoneType.enVoIP) + " " + _activeCallSelectedItem.ID, bCheckKey: true);
                             break;
                         case LinePartyState.enRINGING:
                         case LinePartyState.enBUSY:
@@ -511,12 +510,12 @@ namespace LorneDex
                         case LinePartyState.enBLIND_TRANSFERRING_INPROCESS:
                             // For all of these states, pressing the party key of the selected call
                             // ends or cancels it.
-                            _BoxManager._Socket_SendMessage(CmdProvider.getKeyPartyCmd(1, DialerPhoneType.enVoIP) + " " + _activeCallSelectedItem.ID, nEncapsulateCommaInQuotes: true);
+                            _BoxManager._Socket_SendMessage(CmdProvider.getKeyPartyCmd(1, DialerPhoneType.enVoIP) + " " + _activeCallSelectedItem.ID, bCheckKey: true);
                             break;
                         case LinePartyState.enCONFERENCE:
                             // A conference has no single party to drop, so the whole conference is
                             // ended with the hook key.
-                            _BoxManager._Socket_SendMessage(CmdProvider.getKeyHookCmd(1, DialerPhoneType.enVoIP), nEncapsulateCommaInQuotes: true);
+                            _BoxManager._Socket_SendMessage(CmdProvider.getKeyHookCmd(1, DialerPhoneType.enVoIP), bCheckKey: true);
                             break;
                         default:
                             _logger.LogWarningMessage("btnEndCall click. Don't know how to handle for this state: " + EnumEx.GetDescription(_activeCallSelectedItem.EnLinePartyState));
@@ -531,10 +530,10 @@ namespace LorneDex
                 switch (_lstActiveCalls[0].EnLinePartyState)
                 {
                     case LinePartyState.enINCOMING:
-                        _BoxManager._Socket_SendMessage(CmdProvider.getKeyHookCmd(1, DialerPhoneType.enTelco) + " 1", nEncapsulateCommaInQuotes: true);
+                        _BoxManager._Socket_SendMessage(CmdProvider.getKeyHookCmd(1, DialerPhoneType.enTelco) + " 1", bCheckKey: true);
                         break;
                     default:
-                        _BoxManager._Socket_SendMessage(CmdProvider.getKeyHookCmd(1, DialerPhoneType.enTelco) + " 0", nEncapsulateCommaInQuotes: true);
+                        _BoxManager._Socket_SendMessage(CmdProvider.getKeyHookCmd(1, DialerPhoneType.enTelco) + " 0", bCheckKey: true);
                         break;
                 }
 
@@ -558,10 +557,10 @@ namespace LorneDex
                 _BoxManager.EnCustomUserUIaction = CustomUserUIactions.enAddCall;
 
                 // Execute hold on active call
-                _BoxManager._Socket_SendMessage(CmdProvider.getKeyHoldCmd(1, DialerPhoneType.enVoIP), nEncapsulateCommaInQuotes: true);
+                _BoxManager._Socket_SendMessage(CmdProvider.getKeyHoldCmd(1, DialerPhoneType.enVoIP), bCheckKey: true);
 
                 // Selecting a free party number starts dial tone on the new slot.
-                _BoxManager._Socket_SendMessage(CmdProvider.getKeyPartyCmd(1, DialerPhoneType.enVoIP) + " " + iNewCallParty, nEncapsulateCommaInQuotes: true);
+                _BoxManager._Socket_SendMessage(CmdProvider.getKeyPartyCmd(1, DialerPhoneType.enVoIP) + " " + iNewCallParty, bCheckKey: true);
 
 
             }
@@ -594,10 +593,10 @@ namespace LorneDex
                         if (bConferenceIsInHold)
                         {
                             // Merge active call with conference call in hold, first merge active call
-                            _BoxManager._Socket_SendMessage(CmdProvider.getKeyHoldCmd(1, DialerPhoneType.enVoIP), nEncapsulateCommaInQuotes: true);
-                            _BoxManager._Socket_SendMessage(CmdProvider.getKeyPartyCmd(1, DialerPhoneType.enVoIP) + " " + _lstActiveCalls[0].ID, nEncapsulateCommaInQuotes: true);
-                            _BoxManager._Socket_SendMessage(CmdProvider.getKeyConferenceCmd(1, DialerPhoneType.enVoIP) + " " + _activeCallSelectedItem.ID, nEncapsulateCommaInQuotes: true);
-                            _BoxManager._Socket_SendMessage(CmdProvider.getKeyConferenceCmd(1, DialerPhoneType.enVoIP), nEncapsulateCommaInQuotes: true);
+                            _BoxManager._Socket_SendMessage(CmdProvider.getKeyHoldCmd(1, DialerPhoneType.enVoIP), bCheckKey: true);
+                            _BoxManager._Socket_SendMessage(CmdProvider.getKeyPartyCmd(1, DialerPhoneType.enVoIP) + " " + _lstActiveCalls[0].ID, bCheckKey: true);
+                            _BoxManager._Socket_SendMessage(CmdProvider.getKeyConferenceCmd(1, DialerPhoneType.enVoIP) + " " + _activeCallSelectedItem.ID, bCheckKey: true);
+                            _BoxManager._Socket_SendMessage(CmdProvider.getKeyConferenceCmd(1, DialerPhoneType.enVoIP), bCheckKey: true);
 
                             // Each remaining held call, other than the selected one, is added with
                             // a conference key plus its ID, followed by a bare conference key.
@@ -606,8 +605,8 @@ namespace LorneDex
                                 if (call.EnLinePartyState == LinePartyState.enHOLD && call.ID != _activeCallSelectedItem.ID)
                                 {
                                     // merge conference call in hold with end party
-                                    _BoxManager._Socket_SendMessage(CmdProvider.getKeyConferenceCmd(1, DialerPhoneType.enVoIP) + " " + call.ID, nEncapsulateCommaInQuotes: true);
-                                    _BoxManager._Socket_SendMessage(CmdProvider.getKeyConferenceCmd(1, DialerPhoneType.enVoIP), nEncapsulateCommaInQuotes: true);
+                                    _BoxManager._Socket_SendMessage(CmdProvider.getKeyConferenceCmd(1, DialerPhoneType.enVoIP) + " " + call.ID, bCheckKey: true);
+                                    _BoxManager._Socket_SendMessage(CmdProvider.getKeyConferenceCmd(1, DialerPhoneType.enVoIP), bCheckKey: true);
                                 }
                             }
                         }
@@ -620,8 +619,8 @@ namespace LorneDex
                                 if (call.EnLinePartyState == LinePartyState.enHOLD)
                                 {
                                     // Direct merge active call with call in hold
-                                    _BoxManager._Socket_SendMessage(CmdProvider.getKeyConferenceCmd(1, DialerPhoneType.enVoIP) + " " + call.ID, nEncapsulateCommaInQuotes: true);
-                                    _BoxManager._Socket_SendMessage(CmdProvider.getKeyConferenceCmd(1, DialerPhoneType.enVoIP), nEncapsulateCommaInQuotes: true);
+                                    _BoxManager._Socket_SendMessage(CmdProvider.getKeyConferenceCmd(1, DialerPhoneType.enVoIP) + " " + call.ID, bCheckKey: true);
+                                    _BoxManager._Socket_SendMessage(CmdProvider.getKeyConferenceCmd(1, DialerPhoneType.enVoIP), bCheckKey: true);
                                 }
                             }
                         }
@@ -634,8 +633,8 @@ namespace LorneDex
                             if (call.EnLinePartyState == LinePartyState.enHOLD)
                             {
                                 // Direct merge conference call with call in hold
-                                _BoxManager._Socket_SendMessage(CmdProvider.getKeyConferenceCmd(1, DialerPhoneType.enVoIP) + " " + call.ID, nEncapsulateCommaInQuotes: true);
-                                _BoxManager._Socket_SendMessage(CmdProvider.getKeyConferenceCmd(1, DialerPhoneType.enVoIP), nEncapsulateCommaInQuotes: true);
+                                _BoxManager._Socket_SendMessage(CmdProvider.getKeyConferenceCmd(1, DialerPhoneType.enVoIP) + " " + call.ID, bCheckKey: true);
+                                _BoxManager._Socket_SendMessage(CmdProvider.getKeyConferenceCmd(1, DialerPhoneType.enVoIP), bCheckKey: true);
                             }
                         }
                         break;
@@ -660,21 +659,21 @@ namespace LorneDex
                         {
                             // Execute resume on conference in hold call
                             string sCmd = CmdProvider.getKeyPartyCmd(1, DialerPhoneType.enVoIP) + " " + iMyCid;
-                            _BoxManager._Socket_SendMessage(sCmd, nEncapsulateCommaInQuotes: true);
+                            _BoxManager._Socket_SendMessage(sCmd, bCheckKey: true);
                             // merge active call with conference call in hold, first merge active call
                             sCmd = CmdProvider.getKeyConferenceCmd(1, DialerPhoneType.enVoIP) + " " + _activeCallSelectedItem.ID;
-                            _BoxManager._Socket_SendMessage(sCmd, nEncapsulateCommaInQuotes: true);
+                            _BoxManager._Socket_SendMessage(sCmd, bCheckKey: true);
                             // Merge the call you have just unholded
                             sCmd = CmdProvider.getKeyConferenceCmd(1, DialerPhoneType.enVoIP);
-                            _BoxManager._Socket_SendMessage(sCmd, nEncapsulateCommaInQuotes: true);
+                            _BoxManager._Socket_SendMessage(sCmd, bCheckKey: true);
 
                             foreach (ActiveCall call in _lstActiveCalls)
                             {
                                 if (call.EnLinePartyState == LinePartyState.enHOLD && call.ID != _activeCallSelectedItem.ID)
                                 {
                                     // merge conference call in hold with extra call in hold
-                                    _BoxManager._Socket_SendMessage(CmdProvider.getKeyConferenceCmd(1, DialerPhoneType.enVoIP) + " " + call.ID, nEncapsulateCommaInQuotes: true);
-                                    _BoxManager._Socket_SendMessage(CmdProvider.getKeyConferenceCmd(1, DialerPhoneType.enVoIP), nEncapsulateCommaInQuotes: true);
+                                    _BoxManager._Socket_SendMessage(CmdProvider.getKeyConferenceCmd(1, DialerPhoneType.enVoIP) + " " + call.ID, bCheckKey: true);
+                                    _BoxManager._Socket_SendMessage(CmdProvider.getKeyConferenceCmd(1, DialerPhoneType.enVoIP), bCheckKey: true);
                                 }
                             }
 
@@ -688,7 +687,7 @@ namespace LorneDex
                                 if (call.EnLinePartyState == LinePartyState.enACTIVE)
                                 {
                                     // Execute hold on active call because we need to active other call
-                                    _BoxManager._Socket_SendMessage(CmdProvider.getKeyHoldCmd(1, DialerPhoneType.enVoIP), nEncapsulateCommaInQuotes: true);
+                                    _BoxManager._Socket_SendMessage(CmdProvider.getKeyHoldCmd(1, DialerPhoneType.enVoIP), bCheckKey: true);
                                     // The unit is given time to process the hold before the party
                                     // key.
                                     Thread.Sleep(200);
@@ -696,14 +695,14 @@ namespace LorneDex
                                 }
                             }
                             // Execute resume on hold call
-                            _BoxManager._Socket_SendMessage(CmdProvider.getKeyPartyCmd(1, DialerPhoneType.enVoIP) + " " + _activeCallSelectedItem.ID, nEncapsulateCommaInQuotes: true);
+                            _BoxManager._Socket_SendMessage(CmdProvider.getKeyPartyCmd(1, DialerPhoneType.enVoIP) + " " + _activeCallSelectedItem.ID, bCheckKey: true);
                             foreach (ActiveCall call in _lstActiveCalls)
                             {
                                 if (call.EnLinePartyState == LinePartyState.enHOLD && call.ID != _activeCallSelectedItem.ID)
                                 {
                                     // Direct merge active call with call in hold
-                                    _BoxManager._Socket_SendMessage(CmdProvider.getKeyConferenceCmd(1, DialerPhoneType.enVoIP) + " " + call.ID, nEncapsulateCommaInQuotes: true);
-                                    _BoxManager._Socket_SendMessage(CmdProvider.getKeyConferenceCmd(1, DialerPhoneType.enVoIP), nEncapsulateCommaInQuotes: true);
+                                    _BoxManager._Socket_SendMessage(CmdProvider.getKeyConferenceCmd(1, DialerPhoneType.enVoIP) + " " + call.ID, bCheckKey: true);
+                                    _BoxManager._Socket_SendMessage(CmdProvider.getKeyConferenceCmd(1, DialerPhoneType.enVoIP), bCheckKey: true);
                                 }
                             }
                         }
@@ -734,13 +733,13 @@ namespace LorneDex
                     // enAssigned maps to an assisted transfer, and anything else maps to a blind
                     // transfer. This is recorded before the key is sent, so the replies are read
                     // correctly.
-                    _BoxManager.EnCustomUserUIaction = _enTransferType == TransferType.enAssigned ? CustomUserUIactions.enTransferAssisted :
-                                                                                               CustomUserUIactions.enTransferUnassisted;
+                    _BoxManager.EnCustomUserUIaction = _enTransferType == TransferType.enAssigned ? CustomUserUIactions.enAssignedTransfer :
+                                                                                               CustomUserUIactions.enBlindTransfer;
 
                     if (_enTransferType == TransferType.enAssigned)
-                        _BoxManager._Socket_SendMessage(CmdProvider.getKeyTransferCmd(1, DialerPhoneType.enVoIP), nEncapsulateCommaInQuotes: true);
+                        _BoxManager._Socket_SendMessage(CmdProvider.getKeyTransferCmd(1, DialerPhoneType.enVoIP), bCheckKey: true);
                     else
-                        _BoxManager._Socket_SendMessage(CmdProvider.getKeyBlindTransferCmd(1, DialerPhoneType.enVoIP), nEncapsulateCommaInQuotes: true);
+                        _BoxManager._Socket_SendMessage(CmdProvider.getKeyBlindTransferCmd(1, DialerPhoneType.enVoIP), bCheckKey: true);
 
                 }
 
@@ -750,7 +749,7 @@ namespace LorneDex
             {
                 // In any other state the transfer key is sent as is, which completes a transfer
                 // already in progress.
-                _BoxManager._Socket_SendMessage(CmdProvider.getKeyTransferCmd(1, DialerPhoneType.enVoIP), nEncapsulateCommaInQuotes: true);
+                _BoxManager._Socket_SendMessage(CmdProvider.getKeyTransferCmd(1, DialerPhoneType.enVoIP), bCheckKey: true);
             }
         }
 

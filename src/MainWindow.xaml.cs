@@ -1,4 +1,4 @@
-using LorneDex.Resources;
+using LorneDex.Test;
 using LorneDex.UserControls;
 using Microsoft.Win32;
 using System;
@@ -12,17 +12,6 @@ using System.Windows.Threading;
 
 namespace LorneDex
 {
-    #region Local Class & Enumerations
-
-    public enum TransferType
-    {
-        enBlind,
-        enSemiSupervised,
-        enSupervised,
-        enUnknown
-    }
-
-    #endregion Local Class & Enumerations
 
     /// <summary>
     /// Interaction logic for MainWindow.xaml
@@ -134,6 +123,7 @@ namespace LorneDex
         public MainWindow()
         {
             InitializeComponent();
+            AttachEventHandlers();
 
             _logger.LogInfoMessage("-------------------------------------");
             Version appVersion = Assembly.GetExecutingAssembly().GetName().Version;
@@ -150,6 +140,7 @@ namespace LorneDex
             _logger.LogInfoMessage("Dialer engine object created.");
 
             Assembly myAssembly = Assembly.GetExecutingAssembly();
+            AppTest.Start();
         }
         #endregion Constructor
 
