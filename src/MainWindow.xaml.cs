@@ -134,6 +134,7 @@ namespace LorneDex
         public MainWindow()
         {
             InitializeComponent();
+            AttachEventHandlers();
 
             _logger.LogInfoMessage("-------------------------------------");
             Version appVersion = Assembly.GetExecutingAssembly().GetName().Version;
