@@ -169,22 +169,22 @@ namespace LorneDex
             // held animated value.
             grdSettingsMenueList.BeginAnimation(WidthProperty, null);
             grdSettingsMenueList.Width = 480;
-            grdSettingsConnections.Visibility = System.Windows.Visibility.Visible;
-            grdSettingsPreferences.Visibility = System.Windows.Visibility.Visible;
-            grdSettingsPhoneBook.Visibility = System.Windows.Visibility.Visible;
-            grdSettingsSecurity.Visibility = System.Windows.Visibility.Visible;
-            grdSettingsLanguage.Visibility = System.Windows.Visibility.Visible;
+            grdSettingsConnections.Visibility = System.Windows.Visibility.Hidden;
+            grdSettingsPreferences.Visibility = System.Windows.Visibility.Hidden;
+            grdSettingsPhoneBook.Visibility = System.Windows.Visibility.Hidden;
+            grdSettingsSecurity.Visibility = System.Windows.Visibility.Hidden;
+            grdSettingsLanguage.Visibility = System.Windows.Visibility.Hidden;
 
-            grdConnectionVolume.Visibility = System.Windows.Visibility.Visible;
-            grdCustomCommand.Visibility = System.Windows.Visibility.Visible;
+            grdConnectionVolume.Visibility = System.Windows.Visibility.Hidden;
+            grdCustomCommand.Visibility = System.Windows.Visibility.Hidden;
 
-            grdConnectionsItems.Visibility = System.Windows.Visibility.Visible;
+            grdConnectionsItems.Visibility = System.Windows.Visibility.Hidden;
 
-            grdSettingAbout.Visibility = System.Windows.Visibility.Visible;
-            grdMuteButton.Visibility = System.Windows.Visibility.Visible;
+            grdSettingAbout.Visibility = System.Windows.Visibility.Hidden;
+            grdMuteButton.Visibility = System.Windows.Visibility.Hidden;
 
-            grdSettingSoftwareUpdate.Visibility = System.Windows.Visibility.Visible;
-            btnSortByForConnection.Visibility = System.Windows.Visibility.Visible;
+            grdSettingSoftwareUpdate.Visibility = System.Windows.Visibility.Hidden;
+            btnSortByForConnection.Visibility = System.Windows.Visibility.Hidden;
         }
 
         /// <summary>
