@@ -39,7 +39,7 @@ namespace LorneDex {
 					// dial-tone states is found, and Single requires exactly one such entry.
 					// Otherwise it throws, and the catch at the end of this method logs the
 					// exception.
-					if (this._lstActiveCalls.FindIndex((ActiveCall i) => i.EnLinePartyState == LinePartyState.enDIAL_TONE || i.EnLinePartyState == LinePartyState.enTRANSFERRING_DIAL_TONE || i.EnLinePartyState == LinePartyState.enBLIND_TRANSFERRING_DIAL_TONE) > 0) {
+					if (this._lstActiveCalls.FindIndex((ActiveCall i) => i.EnLinePartyState == LinePartyState.enDIAL_TONE || i.EnLinePartyState == LinePartyState.enTRANSFERRING_DIAL_TONE || i.EnLinePartyState == LinePartyState.enBLIND_TRANSFERRING_DIAL_TONE) >= 0) {
 						activeCall = (from i in this._lstActiveCalls
 									  where i.EnLinePartyState == LinePartyState.enDIAL_TONE || i.EnLinePartyState == LinePartyState.enTRANSFERRING_DIAL_TONE || i.EnLinePartyState == LinePartyState.enBLIND_TRANSFERRING_DIAL_TONE
 									  select i).Single<ActiveCall>();
@@ -75,7 +75,7 @@ namespace LorneDex {
 					}
 				} else if (iContactID < 0) {
 					ActiveCall activeCall2 = null;
-					if (this._lstActiveCalls.FindIndex((ActiveCall i) => i.EnLinePartyState == LinePartyState.enDIAL_TONE || i.EnLinePartyState == LinePartyState.enTRANSFERRING_DIAL_TONE || i.EnLinePartyState == LinePartyState.enBLIND_TRANSFERRING_DIAL_TONE) > 0) {
+					if (this._lstActiveCalls.FindIndex((ActiveCall i) => i.EnLinePartyState == LinePartyState.enDIAL_TONE || i.EnLinePartyState == LinePartyState.enTRANSFERRING_DIAL_TONE || i.EnLinePartyState == LinePartyState.enBLIND_TRANSFERRING_DIAL_TONE) >= 0) {
 						activeCall2 = (from i in this._lstActiveCalls
 									   where i.EnLinePartyState == LinePartyState.enDIAL_TONE || i.EnLinePartyState == LinePartyState.enTRANSFERRING_DIAL_TONE || i.EnLinePartyState == LinePartyState.enBLIND_TRANSFERRING_DIAL_TONE
 									   select i).Single<ActiveCall>();
