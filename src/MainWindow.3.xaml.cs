@@ -401,6 +401,7 @@ namespace LorneDex
                 chbSettingsExpandedPhoneBooks.IsChecked = _Settings.ExpandPhoneBookEntries;
                 txtbSettingsPass.Password = _Settings.SecurityPassword;
                 txtbSettingsConfirmPass.Password = _Settings.SecurityPassword;
+                btnSettingsPassSet.IsChecked = !string.IsNullOrEmpty(_Settings.SecurityPassword);
 
                 // Handlers are attached only after IsChecked is set from the settings. Loading the
                 // values therefore does not rebuild the lists or rewrite the settings file.
