@@ -51,8 +51,9 @@ namespace LorneDex.Tests
         {
             Connect(FakeBox.Connection(_box.Port));
 
-            // DIAL_TONE ends in E: it must not be read as the "E=>" prompt.
-            Assert.Equal(AppDialerState.enOffHook, StateAfter("EP UA 1 NOTIFICATION STATE_CHANGE X 1;DIAL_TONE"));
+            // DIAL_TONE ends in E: it must not be read as the "E=>" prompt. The telnet option
+            // the box offers first (IAC WILL ECHO) must not reach the parser either.
+            Assert.Equal(AppDialerState.enOffHook, StateAfter("\u00FF\u00FB\u0001EP UA 1 NOTIFICATION STATE_CHANGE X 1;DIAL_TONE"));
             Assert.Equal(1, _manager.OffHookLinePartyId);
             Assert.Equal(AppDialerState.enInCall, StateAfter("EP UA 1 NOTIFICATION STATE_CHANGE X 1;RINGING"));
             Assert.Equal(AppDialerState.enIdle, StateAfter("EP UA 1 NOTIFICATION STATE_CHANGE X 1;IDLE"));
@@ -105,6 +106,16 @@ namespace LorneDex.Tests
             Thread.Sleep(200);
             Assert.False(_box.HasCaller);
             Assert.False(_manager._Socket_SendMessage("EP UA 1 KEY KEY_CALL"));
+        }
+
+        [Fact]
+        public void ARefusedLoginIsReportedAndNeverOnline()
+        {
+            Assert.True(_manager._Socket_Connect(FakeBox.Connection(_box.Port)));
+            _box.AcceptAndLogin(bRefuse: true);
+
+            Assert.False(string.IsNullOrEmpty(FakeBox.Next(_errors).sMessage));
+            Assert.Empty(_online);
         }
 
         [Fact]

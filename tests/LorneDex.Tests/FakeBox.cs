@@ -31,8 +31,11 @@ namespace LorneDex.Tests
             get { return _listener.Pending(); }
         }
 
-        /// <summary>Accepts the dialer and returns the user name and password it answered.</summary>
-        public string[] AcceptAndLogin()
+        /// <summary>
+        /// Accepts the dialer and returns the user name and password it answered; a box that
+        /// refuses them asks for the login again.
+        /// </summary>
+        public string[] AcceptAndLogin(bool bRefuse = false)
         {
             _client = _listener.AcceptTcpClient();
             _client.ReceiveTimeout = 5000;
@@ -41,13 +44,13 @@ namespace LorneDex.Tests
             string sUser = _reader.ReadLine();
             Send("Password: ");
             string sPassword = _reader.ReadLine();
-            Send("\r\nWelcome\r\n=>");
+            Send(bRefuse ? "\r\nLogin incorrect\r\nlogin: " : "\r\nWelcome\r\n=>");
             return new[] { sUser, sPassword };
         }
 
         public void Send(string sText)
         {
-            byte[] data = Encoding.ASCII.GetBytes(sText);
+            byte[] data = Encoding.Latin1.GetBytes(sText);
             _client.GetStream().Write(data, 0, data.Length);
         }
 
