@@ -292,6 +292,7 @@ namespace LorneDex
             // to it below.
             _lstConnections.Clear();            // clearing all connections and load from xml file.
             HandlerXML.LoadConnectionsList(System.IO.Path.Combine(GetDefaultDirectory(), "Connections.xml"), out _lstConnections);
+            RefreshConnectionsIDs();
             if (_activeConnection != null)
             {
                 // The reloaded objects have no connection state, so the active one is marked

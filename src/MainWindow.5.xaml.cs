@@ -844,6 +844,7 @@ namespace LorneDex {
         }
 
         void ShowCallForwardingCanvas() {
+            _bChooseCallForwardedContact = false;
             cnvCallForwarding.Visibility = Visibility.Visible;
             btnPhoneDone.Visibility = Visibility.Visible;
             btnPhoneBookEdit.Visibility = Visibility.Visible;

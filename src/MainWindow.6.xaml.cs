@@ -243,6 +243,8 @@ namespace LorneDex {
 			}
 		}
 		protected void HandleFavouritesItemLeftButtonClick(object sender, MouseButtonEventArgs e) {
+			this.btnPhoneBookEdit.IsEnabled = true;
+			this.btnPhoneBookRemove.IsEnabled = true;
 		}
 		private void txtBoxSearch_TextChanged(object sender, TextChangedEventArgs e) {
 			// The favourites and phone-book search boxes share this handler. The sender's name

@@ -138,8 +138,8 @@ namespace LorneDex
         }
 
         /// <summary>
-        /// This slides the menu back out to 480 wide. The settings sub-grids become visible only
-        /// after the animation finishes.
+        /// This slides the menu back out to 480 wide. The settings sub-grids it covers are hidden
+        /// once the animation finishes.
         /// </summary>
         private void AnimateShowSettingsMwnue()
         {
@@ -179,6 +179,7 @@ namespace LorneDex
             grdCustomCommand.Visibility = System.Windows.Visibility.Hidden;
 
             grdConnectionsItems.Visibility = System.Windows.Visibility.Hidden;
+            grdSettingsConnectionMenueList.Visibility = System.Windows.Visibility.Hidden;
 
             grdSettingAbout.Visibility = System.Windows.Visibility.Hidden;
             grdMuteButton.Visibility = System.Windows.Visibility.Hidden;
@@ -720,8 +721,9 @@ namespace LorneDex
         }
 
         /// <summary>
-        /// iId is used as a list index, not matched against Connections.Id. -1 clears the editor,
-        /// and an index at or past the end does nothing.
+        /// iId is used as an index into _lstConnections, not matched against Connections.Id; that
+        /// connection itself is selected, whatever the list view's sort. -1 clears the editor, and
+        /// an index at or past the end does nothing.
         /// </summary>
         private void SetSelectedConnectionItemById(int iId)
         {
@@ -733,7 +735,7 @@ namespace LorneDex
 
             if (_lstConnections.Count > iId)
             {
-                lstviewConnections2.SelectedIndex = iId;
+                lstviewConnections2.SelectedItem = _lstConnections[iId];
                 DisplaySettingsConnectionFields(_lstConnections[iId]);
             }
         }

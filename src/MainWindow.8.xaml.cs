@@ -93,6 +93,7 @@ namespace LorneDex
             AddToFavoritesView dlg = new AddToFavoritesView(_lstPhoneBookContacts);
             dlg.Owner = this;
             bool? dialogResult = dlg.ShowDialog();
+            _BoxManager.EnCustomUserUIaction = CustomUserUIactions.enNoneAction;
             // A null result counts as confirmation here, unlike the other dialogs in this file,
             // which need an explicit true.
             if (!dialogResult.HasValue || dialogResult.Value)

@@ -212,12 +212,10 @@ namespace LorneDex
         {
             try
             {
-                // The selected index is used directly on _lstConnections, so this relies on the
-                // list view showing the connections in the same order as that list.
-                int iSelectedIndex = lstviewConnections2.SelectedIndex;
-                if (iSelectedIndex >= 0)
+                Connections connSelected = lstviewConnections2.SelectedItem as Connections;
+                if (connSelected != null)
                 {
-                    DisplaySettingsConnectionFields(_lstConnections[iSelectedIndex]);
+                    DisplaySettingsConnectionFields(connSelected);
                 }
             }
             catch (Exception ex)
@@ -671,7 +669,7 @@ namespace LorneDex
                     int i = 0;
                     foreach (PhoneEntry phoneItem in contactFromBook.LstPhoneEntries)
                     {
-                        if (string.Compare(phoneItem.PhoneNumber, _sOutboundPhone) == 0)
+                        if (string.Compare(correctPhoneNumber(phoneItem.PhoneNumber), _sOutboundPhone) == 0)
                         {
                             iIndex = i;
                             break;
