@@ -196,12 +196,12 @@ namespace LorneDex
 
             // Grouping is rebuilt after sorting so the letter headers follow the new order.
             view.GroupDescriptions.Clear();
-            PropertyGroupDescription groupDescription = new PropertyGroupDescription( "GroupLetter" );
+            PropertyGroupDescription groupDescription = new PropertyGroupDescription( "GroupLetterPhoneBook" );
             view.GroupDescriptions.Add( groupDescription );
 
-            // Group names are cast to string, so GroupLetter must yield strings or this throws
-            // InvalidCastException. The jump list is rebuilt only here, not when the search filter
-            // changes.
+            // Group names are cast to string, so GroupLetterPhoneBook must yield strings or this
+            // throws InvalidCastException. The jump list is rebuilt only here, not when the search
+            // filter changes.
             IEnumerable<string> names = lstviewATF.Items.Groups.Cast<CollectionViewGroup>().Select( p => p.Name ).Cast<string>();
             lstAddToFavortiesJump.ItemsSource = new List<string>( names );
 

@@ -643,10 +643,10 @@ namespace LorneDex
 
             int iStartIndex = connection.IsEPN ? 6 : 5;
 
-            // Active-party and forwarding values are ';'-separated lists that may hold spaces, so
-            // all the remaining tokens go into sValue. For every other leaf the extra tokens go
-            // into sValueAppend, and sValue keeps only the first value token.
-            if (String.Compare("ACTIVE_PARTIES", sLeaf) == 0 || String.Compare("CFW_STATUS", sLeaf) == 0)
+            // Active-party, state-change and forwarding values are ';'-separated lists that may
+            // hold spaces, so all the remaining tokens go into sValue. For every other leaf the
+            // extra tokens go into sValueAppend, and sValue keeps only the first value token.
+            if (String.Compare("ACTIVE_PARTIES", sLeaf) == 0 || String.Compare("STATE_CHANGE", sLeaf) == 0 || String.Compare("CFW_STATUS", sLeaf) == 0)
             {
                 for (int i = iStartIndex; i < sTokens.Length; i++)
                 {
@@ -838,9 +838,9 @@ namespace LorneDex
                         switch (sLeaf)
                         {
                             case "STATE_CHANGE":
-                                if (!String.IsNullOrEmpty(sValueAppend))
+                                if (!String.IsNullOrEmpty(sValue))
                                 {
-                                    String[] sTokenArr = sValueAppend.Split(';');
+                                    String[] sTokenArr = sValue.Split(';');
                                     // The value must be exactly "<party number>;<state string>".
                                     // Party numbers start at 1 here (talk), so party 1 updates
                                     // list index 0.
@@ -1127,7 +1127,7 @@ namespace LorneDex
                     }
                     else
                     {
-                        sCallParty = ParseCallParty(sInitial);
+                        sCallParty = ParseCallParty(sStatus);
                     }
                 }
                 if (tokenLen > 2)
@@ -1181,11 +1181,11 @@ namespace LorneDex
 
         private static String ParseCallParty(String callPartySStatus)
         {
-            // Splits at the first colon only, so a value like "ACTIVE:user@host:12:0" gives
-            // "user@host:12:0" with the durations still attached. The "sip:" prefix is not
-            // stripped here because the caller passes the original string. Index 1 exists because
-            // the caller only calls this when the split gave more than one token.
-            var callParty = callPartySStatus.Split(new[] { ':' }, 2)[1];
+            // Takes the second field only, so a value like "ACTIVE:user@host:12:0" gives
+            // "user@host" without the durations. The caller has already removed the "sip:"
+            // prefix. Index 1 exists because the caller only calls this when the split gave more
+            // than one token.
+            var callParty = callPartySStatus.Split(':')[1];
             return callParty;
         }
 

@@ -216,7 +216,7 @@ namespace LorneDex
                                     _sRepresntingName = _sLastName + ", " + _sFirstName + " " + _sMiddleName;
                                 }
 
-                                DetermineGroupLetterPhoneBook(_sCompany);
+                                DetermineGroupLetter(_sCompany);
                             }
                             else
                             {
@@ -405,9 +405,10 @@ namespace LorneDex
                 }
                 else
                 {
-                    // With no default entry, a blank default entry is appended first.
+                    // With no default entry, a blank default entry is appended first and takes
+                    // the number.
                     CreateDefaultBlankPhoneEntry();
-                    _lstPhoneEntries[0].PhoneNumber = _sPhoneNumber;
+                    _lstPhoneEntries[_lstPhoneEntries.Count - 1].PhoneNumber = _sPhoneNumber;
                 }
             }
         }
@@ -475,7 +476,7 @@ namespace LorneDex
             }
         }
         /// <summary>
-        /// Uses the same first-character rule as DetermineGroupLetter.
+        /// Uses the same first-character rule as DetermineGroupLetter, for the phonebook's letter.
         /// </summary>
         void DetermineGroupLetterPhoneBook(string sValue)
         {
@@ -483,16 +484,16 @@ namespace LorneDex
             {
                 if (Char.IsDigit(sValue[0]) || (sValue.Length == 0) || (!Char.IsLetter(sValue[0])))
                 {
-                    _sGroupLetter = "#";
+                    _sGroupLetterPhoneBook = "#";
                 }
                 else
                 {
-                    _sGroupLetter = sValue[0].ToString().ToUpper();
+                    _sGroupLetterPhoneBook = sValue[0].ToString().ToUpper();
                 }
             }
             else
             {
-                _sGroupLetter = "#";
+                _sGroupLetterPhoneBook = "#";
             }
         }
 

@@ -53,8 +53,9 @@ namespace LorneDex
             try
             {
                 // Files always live beside the entry executable, whatever the current directory
-                // is. Creating the writer replaces any existing file.
-                using (XmlWriter writer = XmlWriter.Create(Path.Combine(Path.GetDirectoryName(Assembly.GetEntryAssembly().Location), sXMLfile)))
+                // is.
+                string sFile = Path.Combine(Path.GetDirectoryName(Assembly.GetEntryAssembly().Location), sXMLfile);
+                using (XmlWriter writer = XmlWriter.Create(sFile + ".tmp"))
                 {
                     writer.WriteStartDocument();
                     writer.WriteStartElement("Connections");
@@ -118,6 +119,9 @@ namespace LorneDex
                     writer.WriteEndElement();
                     writer.WriteEndDocument();
                 }
+                // The file is replaced only once it is wholly written, so a failed write
+                // leaves the last saved file as it was.
+                File.Move(sFile + ".tmp", sFile, true);
             }
             catch (Exception ex)
             {
@@ -383,7 +387,8 @@ namespace LorneDex
         {
             try
             {
-                using (XmlWriter writer = XmlWriter.Create(Path.Combine(Path.GetDirectoryName(Assembly.GetEntryAssembly().Location), sXMLfile)))
+                string sFile = Path.Combine(Path.GetDirectoryName(Assembly.GetEntryAssembly().Location), sXMLfile);
+                using (XmlWriter writer = XmlWriter.Create(sFile + ".tmp"))
                 {
                     writer.WriteStartDocument();
                     writer.WriteStartElement(_sContactsStartElement);
@@ -421,6 +426,7 @@ namespace LorneDex
                     writer.WriteEndElement();
                     writer.WriteEndDocument();
                 }
+                File.Move(sFile + ".tmp", sFile, true);
             }
             catch (Exception ex)
             {
@@ -577,7 +583,8 @@ namespace LorneDex
         {
             try
             {
-                using (XmlWriter writer = XmlWriter.Create(Path.Combine(Path.GetDirectoryName(Assembly.GetEntryAssembly().Location), sXMLfile)))
+                string sFile = Path.Combine(Path.GetDirectoryName(Assembly.GetEntryAssembly().Location), sXMLfile);
+                using (XmlWriter writer = XmlWriter.Create(sFile + ".tmp"))
                 {
                     writer.WriteStartDocument();
                     writer.WriteStartElement("Settings");
@@ -599,6 +606,7 @@ namespace LorneDex
                     writer.WriteEndElement();
                     writer.WriteEndDocument();
                 }
+                File.Move(sFile + ".tmp", sFile, true);
             }
             catch (Exception ex)
             {
@@ -698,7 +706,8 @@ namespace LorneDex
         {
             try
             {
-                using (XmlWriter writer = XmlWriter.Create(Path.Combine(Path.GetDirectoryName(Assembly.GetEntryAssembly().Location), sXMLfile)))
+                string sFile = Path.Combine(Path.GetDirectoryName(Assembly.GetEntryAssembly().Location), sXMLfile);
+                using (XmlWriter writer = XmlWriter.Create(sFile + ".tmp"))
                 {
                     writer.WriteStartDocument();
                     writer.WriteStartElement(_sLogHistoryStartElement);
@@ -724,6 +733,7 @@ namespace LorneDex
                     writer.WriteEndElement();
                     writer.WriteEndDocument();
                 }
+                File.Move(sFile + ".tmp", sFile, true);
             }
             catch (Exception ex)
             {

@@ -635,7 +635,7 @@ namespace LorneDex
                     break;
             }
 
-            PropertyGroupDescription groupDescription = new PropertyGroupDescription("GroupLetter");
+            PropertyGroupDescription groupDescription = new PropertyGroupDescription("GroupLetterPhoneBook");
             collView.GroupDescriptions.Add(groupDescription);
             collView.Filter = ContactsPhoneBookFilter;
             UpdateListPhonebookJump(iSelectedSorting);

@@ -786,11 +786,11 @@ namespace LorneDex
                 sb.Append(arrString[i]);
             }
 
-            // Remove extra spaces. A line end becomes a space, so a value that ends in E is not
-            // glued to the prompt and read as the "E=>" prompt.
+            // Remove extra spaces. A line end stays, after a space, so each line is split off as
+            // a fragment of its own and a value that ends in E is not read as the "E=>" prompt.
             sResultMsg = sb.ToString();
             sResultMsg = sResultMsg.Replace("\r", "");
-            sResultMsg = sResultMsg.Replace("\n", " ");
+            sResultMsg = sResultMsg.Replace("\n", " \n");
             sResultMsg = sResultMsg.Trim(new Char[] { ' ' });
 
             string sKeyWord = "=>";
@@ -839,7 +839,7 @@ namespace LorneDex
         }
 
         /// <summary>
-        /// Splits the reply on the "=&gt;" prompt and dispatches each fragment. Special notices
+        /// Splits the reply on the "=&gt;" prompt and on line ends and dispatches each fragment. Special notices
         /// (mute, do-not-disturb, volume) are matched first and skip to the next fragment.
         /// Everything else is then filtered by the connection key and parsed as line state. The UI
         /// is notified once at the end, and only if some fragment changed line state.
@@ -857,7 +857,7 @@ namespace LorneDex
 
                 // Message could be very complex. 
                 // So we need to split it and analyze every part separately
-                string[] sCmds = sMsg.Split(new string[] { "=>", "E=>" }, StringSplitOptions.None);
+                string[] sCmds = sMsg.Split(new string[] { "=>", "E=>", "\n" }, StringSplitOptions.None);
                 // These flags are reset for every reply. The parsers below may set them again, and
                 // the value read before notifying reflects only this reply.
                 _lstLines[0].CallForwardingNotification = false;
@@ -1138,10 +1138,9 @@ namespace LorneDex
                         string[] arrParts = item.Trim(new Char[] { ' ' }).Split(new Char[] { ' ' });
                         // Only fragments addressed to this connection get through. The first two
                         // words, plus a third for EPN connections, must equal the connection key,
-                        // ignoring case. With an EPN key, a fragment of exactly two words would
-                        // index past the array; that throws and ends the whole reply in the catch
-                        // below.
-                        if (arrParts.Count() >= 2)
+                        // ignoring case. A fragment of fewer than three words is skipped, so the
+                        // third word is always there to read.
+                        if (arrParts.Count() >= 3)
                         {
                             string sKey = GetConnectionKey();
                             if (!string.IsNullOrEmpty(sKey))

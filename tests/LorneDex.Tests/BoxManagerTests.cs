@@ -53,10 +53,36 @@ namespace LorneDex.Tests
 
             // DIAL_TONE ends in E: it must not be read as the "E=>" prompt. The telnet option
             // the box offers first (IAC WILL ECHO) must not reach the parser either.
-            Assert.Equal(AppDialerState.enOffHook, StateAfter("\u00FF\u00FB\u0001EP UA 1 NOTIFICATION STATE_CHANGE X 1;DIAL_TONE"));
+            Assert.Equal(AppDialerState.enOffHook, StateAfter("\u00FF\u00FB\u0001EP UA 1 NOTIFICATION STATE_CHANGE 1;DIAL_TONE"));
             Assert.Equal(1, _manager.OffHookLinePartyId);
-            Assert.Equal(AppDialerState.enInCall, StateAfter("EP UA 1 NOTIFICATION STATE_CHANGE X 1;RINGING"));
-            Assert.Equal(AppDialerState.enIdle, StateAfter("EP UA 1 NOTIFICATION STATE_CHANGE X 1;IDLE"));
+            Assert.Equal(AppDialerState.enInCall, StateAfter("EP UA 1 NOTIFICATION STATE_CHANGE 1;RINGING"));
+            Assert.Equal(AppDialerState.enIdle, StateAfter("EP UA 1 NOTIFICATION STATE_CHANGE 1;IDLE"));
+        }
+
+        [Fact]
+        public void ActivePartiesGiveEachPartyItsAddressAndDuration()
+        {
+            Connect(FakeBox.Connection(_box.Port));
+
+            _box.Reply("EP UA 1 INQUIRE_RESULT ACTIVE_PARTIES ACTIVE:sip:200:12:0;IDLE;IDLE;IDLE;IDLE");
+            TimpanogosManagerEventArgs e = FakeBox.Next(_states);
+
+            Assert.Equal(AppDialerState.enInCall, e.enAppState);
+            Assert.Equal("200", e.lineInfo.LstLineParties[0].CallParty);
+            Assert.Equal(12, e.lineInfo.LstLineParties[0].LinePartyActiveDuration);
+        }
+
+        [Fact]
+        public void EachLineBeforeOnePromptIsParsedOnItsOwn()
+        {
+            Connect(FakeBox.Connection(_box.Port));
+
+            // A two-word line is skipped; the lines after it are still read.
+            _box.Reply("EP UA\r\nEP UA 1 NOTIFICATION STATE_CHANGE 1;DIAL_TONE\r\nEP UA 1 INQUIRE_RESULT CFW_STATUS ACTIVE;CFW-BUSY;sip:200");
+            TimpanogosManagerEventArgs e = FakeBox.Next(_states);
+
+            Assert.Equal(AppDialerState.enOffHook, e.enAppState);
+            Assert.Equal(CallForwardingType.enOnBusy, e.lineInfo.EnCallForwardingType);
         }
 
         [Fact]

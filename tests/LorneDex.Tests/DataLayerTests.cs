@@ -77,6 +77,44 @@ namespace LorneDex.Tests
         }
 
         [Fact]
+        public void AFailedSaveKeepsTheLastSavedFile()
+        {
+            Connections desk = new Connections { ConnectionName = "Desk" };
+            string sFile = Path.Combine(_sDir, "Connections.xml");
+
+            HandlerXML.SaveConnectionsList(sFile, new List<Connections> { desk });
+            // The writer refuses a control character, so this save fails after the first connection.
+            HandlerXML.SaveConnectionsList(sFile, new List<Connections> { desk, new Connections { ConnectionName = "Door\u0001" } });
+            HandlerXML.LoadConnectionsList(sFile, out List<Connections> lstConnections);
+
+            Assert.Equal("Desk", Assert.Single(lstConnections).ConnectionName);
+        }
+
+        [Fact]
+        public void PhonebookAndFavoritesKeepTheirOwnGroupLetters()
+        {
+            Contact anna = new Contact { FirstName = "Anna", LastName = "Berg", Company = "Zeta" };
+
+            anna.UpdateContactRepresnting(SortPhoneBookBy.enFirstName, false);
+            anna.UpdateContactRepresnting(SortPhoneBookBy.enCompany, true);
+
+            Assert.Equal("A", anna.GroupLetterPhoneBook);
+            Assert.Equal("Z", anna.GroupLetter);
+        }
+
+        [Fact]
+        public void ANumberSetWithoutADefaultEntryGoesToTheNewDefaultEntry()
+        {
+            Contact anna = new Contact();
+            anna.LstPhoneEntries.Add(Entry("555", PhoneType.enWork, 0, false));
+
+            anna.PhoneNumber = "777";
+
+            Assert.Equal(new[] { "555", "777" }, anna.LstPhoneEntries.ConvertAll(p => p.PhoneNumber));
+            Assert.Equal("777", anna.PhoneNumber);
+        }
+
+        [Fact]
         public void SettingsAreSavedAndLoaded()
         {
             GeneralDialerSettings settings = new GeneralDialerSettings
