@@ -314,9 +314,13 @@ namespace LorneDex
                         else
                         {
                             // On override, another entry with this position has its slot cleared.
-                            // Find returns null when the conflict comes only from the shared map,
-                            // and that dereference throws to the catch.
-                            _lstPhoneEntries.Find( p => p.SpdDial == iIndex && p != entry ).SpdDial = 0;
+                            // Find returns null when the conflict comes only from the shared map;
+                            // the caller clears that slot on the other contact after saving.
+                            PhoneEntry other = _lstPhoneEntries.Find( p => p.SpdDial == iIndex && p != entry );
+                            if (other != null)
+                            {
+                                other.SpdDial = 0;
+                            }
                             lstViewPhones.Items.Refresh();
                         }
                     }

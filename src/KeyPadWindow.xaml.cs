@@ -189,6 +189,16 @@ namespace LorneDex
             }
         }
 
+        private void Window_Closed(object sender, EventArgs e)
+        {
+            // The descriptor holds its handlers strongly, so they are removed to let the window go.
+            DependencyPropertyDescriptor prop = DependencyPropertyDescriptor.FromProperty(System.Windows.Controls.Primitives.ButtonBase.IsPressedProperty, typeof(System.Windows.Controls.Button));
+            foreach (Button btn in new Button[] { btnNumber1, btnNumber2, btnNumber3, btnNumber4, btnNumber5, btnNumber6, btnNumber7, btnNumber8, btnNumber9, btnNumber0, btnNumberAsterics, btnNumberSharp })
+            {
+                prop.RemoveValueChanged(btn, new EventHandler(IsPressedChanged));
+            }
+        }
+
 
         bool _needToFocus = true;
 
@@ -212,7 +222,7 @@ namespace LorneDex
         /// </summary>
         private void lblPhoneNumber_KeyDown(object sender, KeyEventArgs e)
         {
-            if ((e.Key >= Key.D0 && e.Key <= Key.D9) || (e.Key >= Key.NumPad0 && e.Key <= Key.NumPad9))
+            if ((e.Key >= Key.D0 && e.Key <= Key.D9 && (Keyboard.Modifiers & ModifierKeys.Shift) == 0) || (e.Key >= Key.NumPad0 && e.Key <= Key.NumPad9))
             {
             }
             else if (e.Key == Key.Back)

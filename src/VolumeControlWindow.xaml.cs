@@ -120,6 +120,8 @@ namespace LorneDex
             Width   = 480;
             Opacity = 1.0;
             _bIsShown = true;
+            // Invalidate the TimeOut Counter
+            _iTimeToClose = 6;
             _tmCanCloseItNow.Start();
         }
 
