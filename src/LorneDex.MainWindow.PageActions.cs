@@ -361,8 +361,9 @@ namespace LorneDex
         private void sortConnectionDone(object sender, RoutedEventArgs e)
         {
             SortEntry selEntry = sortConnectionListView.SelectedItem as SortEntry;
-            // selEntry is null when no entry is selected, and the Id access then throws.
-            UpdateConnectionListView(selEntry.Id);
+            // With no entry selected the list keeps its order and the panel still closes.
+            if (selEntry != null)
+                UpdateConnectionListView(selEntry.Id);
             sortConnectionsPanel.Visibility = Visibility.Hidden;
         }
 
@@ -768,8 +769,9 @@ namespace LorneDex
                     contactObj.IsFavorite = false;
                     UpdateFavoriteListsAcoordingToContactStatus(contactObj);    // update all changes to connection list
                     SortEntry selEntry = sortFavoritesListView.SelectedItem as SortEntry;
-                    // Throws if no sort entry is selected in the favourites panel.
-                    UpdateFavouritesListView(selEntry.Id);
+                    // With no sort entry selected in the favourites panel the sort is skipped.
+                    if (selEntry != null)
+                        UpdateFavouritesListView(selEntry.Id);
                 }
             }
 
@@ -814,9 +816,9 @@ namespace LorneDex
                         lstviewPhoneBook.Items.Refresh();
 
                         SortEntry selEntry = sortPhoneBookListView.SelectedItem as SortEntry;
-                        // Throws when no phonebook sort entry is selected; this handler has no
-                        // catch.
-                        UpdatePhoneBookListView(selEntry.Id);
+                        // With no phonebook sort entry selected only the sort is skipped.
+                        if (selEntry != null)
+                            UpdatePhoneBookListView(selEntry.Id);
 
                         UpdateFavoriteListsAcoordingToContactStatus(contactObj);    // update all changes to connection list
                         UpdateCallLogsAcoordingToContactStatus(contactObj);
@@ -869,9 +871,9 @@ namespace LorneDex
                             CreateExpandedContactsList(false);
                             lstviewPhoneBook.Items.Refresh();
                             SortEntry selEntry = sortPhoneBookListView.SelectedItem as SortEntry;
-                            // A missing sort selection throws here; the catch logs it after the
-                            // contact is already removed.
-                            UpdatePhoneBookListView(selEntry.Id);
+                            // With no sort selection only the sort is skipped.
+                            if (selEntry != null)
+                                UpdatePhoneBookListView(selEntry.Id);
                         }
                         cnvPhoneControls.Opacity = 1;
                     }
@@ -1053,9 +1055,10 @@ namespace LorneDex
         // If the user did not release the mouse down within 2 seconds, take action.
         private void btnNumber_MouseDown(object sender, System.Windows.Input.MouseButtonEventArgs e)
         {
-            // Every press adds Timer_Tick again; Timer_Tick removes it once, so after several
-            // short presses the handler may be attached more than once.
+            // Timer_Tick is detached before it is added, so however many short presses came
+            // before, it stays attached once.
             timer.Interval = TimeSpan.FromSeconds(2);//number of seconds
+            timer.Tick -= Timer_Tick;
             timer.Tick += Timer_Tick;
             // The pressed button's name is kept, and its last character is read as the digit.
             timer.Tag = (sender as Button).Name;

@@ -202,10 +202,9 @@ namespace LorneDex
                             contact.IsAutomanagedFavorite = true;
 
                             // A ContactId of -1 marks a call with no phonebook contact, and that
-                            // call is shown by its bare number as "Unknown". When the phonebook is
-                            // empty but the id is set, the branch below adds nothing to the
-                            // contact, so the row keeps only IsAutomanagedFavorite.
-                            if (callHistoryItem.ContactId != -1)
+                            // call is shown by its bare number as "Unknown". So is a call whose
+                            // contact id is set while the phonebook is empty.
+                            if (callHistoryItem.ContactId != -1 && _lstPhoneBookContacts.Count > 0)
                             {
                                 if (_lstPhoneBookContacts.Count > 0)
                                 {
@@ -283,7 +282,8 @@ namespace LorneDex
                     lstviewFavorites.Items.Refresh();
 
                     SortEntry sortEntry = sortFavoritesListView.SelectedItem as SortEntry;
-                    UpdateFavouritesListView(sortEntry.Id);
+                    if (sortEntry != null)
+                        UpdateFavouritesListView(sortEntry.Id);
                 }
                 
             }
@@ -525,7 +525,7 @@ namespace LorneDex
 
             // The jump bar shows only the group letters that exist after filtering, in the order
             // the view shows them. When the list has no groups, it is empty.
-            IEnumerable<string> favGroupStringList = lstviewFavorites.Items.Groups.Cast<CollectionViewGroup>().Select(p => p.Name).Cast<string>();
+            IEnumerable<string> favGroupStringList = lstviewFavorites.Items.Groups?.Cast<CollectionViewGroup>().Select(p => p.Name).Cast<string>() ?? Enumerable.Empty<string>();
             lstviewFavoritesJump.ItemsSource = new List<String>(favGroupStringList);
         }
         
@@ -804,10 +804,11 @@ namespace LorneDex
                     foreach (LogHistoryEntry item in _lstCallHistory.Where(x=> x.ContactId == editedContact.Id))
                     {
                         // Every log entry tied to the contact is changed to its current display
-                        // name and default number. Older calls therefore show the new number, even
-                        // if they were placed to another one.
+                        // name. Its number changes to the default one only when the contact no
+                        // longer holds the logged number, so calls to other numbers keep theirs.
                         item.CallerName = editedContact.RepresntingName;
-                        item.CallerPhoneNumber = editedContact.PhoneNumber;
+                        if (!editedContact.LstPhoneEntries.Any(p => p.PhoneNumber == item.CallerPhoneNumber))
+                            item.CallerPhoneNumber = editedContact.PhoneNumber;
                     }
                 }
 

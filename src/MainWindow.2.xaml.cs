@@ -321,6 +321,7 @@ namespace LorneDex {
                         String[] arr_1 = sCallforwardingNumber.Split('@');
                         _Settings.CallForwrdNumbr = arr_1[0];
                         this.btnSettingsForwardingActivate.IsChecked = true;
+                        (this.btnCallForwarding.Template.FindName("image", this.btnCallForwarding) as Image).Source = this.ConvertBitmap(Properties.Resources.Forward_enabled_64);
                         break;
 
                     case CallForwardingType.enOnBusy:

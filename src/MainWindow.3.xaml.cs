@@ -73,12 +73,9 @@ namespace LorneDex
                         //Remove connection if name equals
                         try
                         {
-                            // SingleOrDefault throws if more than one saved connection has this
-                            // name. The catch only writes the message, so none are removed, and
-                            // the command-line connection is still added beside them.
-                            var item = _lstConnections.SingleOrDefault(r => r.ConnectionName == _HandlerCmdArgs.ConnectionObj.ConnectionName);
-                            if (item != null)
-                                _lstConnections.Remove(item);
+                            // Every saved connection with this name is removed, so the
+                            // command-line connection takes their place.
+                            _lstConnections.RemoveAll(r => r.ConnectionName == _HandlerCmdArgs.ConnectionObj.ConnectionName);
                         }
                         catch (Exception ee)
                         {
@@ -550,16 +547,23 @@ namespace LorneDex
             }
         }
 
+        [System.Runtime.InteropServices.DllImport("gdi32.dll")]
+        static extern bool DeleteObject(IntPtr hObject);
+
         /// <summary>
-        /// Each call creates a new HBITMAP from the resource bitmap.
+        /// Each call creates a new HBITMAP from the resource bitmap and deletes it once the
+        /// BitmapSource has copied it.
         /// </summary>
         private ImageSource ConvertBitmap(System.Drawing.Bitmap bitmap)
         {
-            return System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(
-             bitmap.GetHbitmap(),
+            IntPtr hBitmap = bitmap.GetHbitmap();
+            ImageSource source = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(
+             hBitmap,
              IntPtr.Zero,
              Int32Rect.Empty,
              BitmapSizeOptions.FromEmptyOptions());
+            DeleteObject(hBitmap);
+            return source;
         }
 
         /// <summary>
@@ -730,8 +734,8 @@ namespace LorneDex
                             if (_lstActiveCalls[0].EnCallHistoryType == CallHistoryType.enMissed)
                                 _lstActiveCalls[0].EnCallHistoryType = CallHistoryType.enIncoming;
 
-                            // The start time is reset on every ACTIVE update, not only on the
-                            // first.
+                            // Every ACTIVE update sets the start time, but the write-once setter
+                            // keeps only the first.
                             _lstActiveCalls[0].CallStartTime = DateTime.Now;
 
                         }

@@ -46,12 +46,11 @@ namespace LorneDex {
                 // sortCallLogListView, so the two controls each drive one branch of this filter.
                 SortEntry oSortedOption = this.ddlCallLogSort.SelectedItem as SortEntry;
 
-                // When ddlCallLogSort has no selection, bResult stays true and every entry passes,
-                // so the search text is ignored completely.
+                // The name match is a case-insensitive substring test. For example "ann"
+                // matches "Joanne". It runs whether or not a sort option is selected.
+                bResult = (item as LogHistoryEntry).CallerName.IndexOf(sText, StringComparison.OrdinalIgnoreCase) >= 0;
+                // When ddlCallLogSort has no selection, only the name match applies.
                 if (this.ddlCallLogSort.SelectedIndex != -1) {
-                    // The name match is a case-insensitive substring test. For example "ann"
-                    // matches "Joanne". It only runs when a sort option is selected.
-                    bResult = (item as LogHistoryEntry).CallerName.IndexOf(sText, StringComparison.OrdinalIgnoreCase) >= 0;
                     switch (oSortedOption.Id) {
                         case 1:
                             return ((item as LogHistoryEntry).EnCallHistoryType == CallHistoryType.enMissed) &&
@@ -662,9 +661,9 @@ namespace LorneDex {
                     if (this._BoxManager.EnAppState == AppDialerState.enOffHook ||
                         this._BoxManager.EnAppState == AppDialerState.enAddNewCall) {
 
-                        // _activeConnection is dereferenced here before the null check on the next
-                        // lines, so that check only guards the send.
-                        if (this._activeConnection.PhoneType == DialerPhoneType.enTelco) {
+                        // With no active connection the null check on the next lines returns
+                        // before the send.
+                        if (this._activeConnection?.PhoneType == DialerPhoneType.enTelco) {
                             // For Telco connections the time of the last key press is recorded in
                             // _dtKeyPressedTelcoDialing.
                             _dtKeyPressedTelcoDialing = System.DateTime.Now;

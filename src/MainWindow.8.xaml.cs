@@ -68,7 +68,8 @@ namespace LorneDex
                             SortEntry seToRefresh = sortPhoneBookListView.SelectedItem as SortEntry;
                             // Re-applies the sort the user currently has selected, so the visible
                             // order does not jump back to a default.
-                            UpdatePhoneBookListView(seToRefresh.Id);
+                            if (seToRefresh != null)
+                                UpdatePhoneBookListView(seToRefresh.Id);
                             //disable edit and remove buttons
                             btnPhoneBookEdit.IsEnabled = false;
                             btnPhoneBookRemove.IsEnabled = false;
@@ -106,7 +107,8 @@ namespace LorneDex
 
                     //update sorted favorites  list
                     SortEntry seToRefresh = sortFavoritesListView.SelectedItem as SortEntry;
-                    UpdateFavouritesListView(seToRefresh.Id);
+                    if (seToRefresh != null)
+                        UpdateFavouritesListView(seToRefresh.Id);
                 }
             }
         }

@@ -579,7 +579,7 @@ namespace LorneDex
                     case LinePartyState.enACTIVE:
                         // Check if there is any other conference call in hold
                         bool bConferenceIsInHold = false;
-                        // This position counter is not used in this branch.
+                        // The 1-based position of the held conference, used below to resume it.
                         int iMyCidId = 1;
                         foreach (ActiveCall call in _lstActiveCalls)
                         {
@@ -594,7 +594,7 @@ namespace LorneDex
                         {
                             // Merge active call with conference call in hold, first merge active call
                             _BoxManager._Socket_SendMessage(CmdProvider.getKeyHoldCmd(1, DialerPhoneType.enVoIP), bCheckKey: true);
-                            _BoxManager._Socket_SendMessage(CmdProvider.getKeyPartyCmd(1, DialerPhoneType.enVoIP) + " " + _lstActiveCalls[0].ID, bCheckKey: true);
+                            _BoxManager._Socket_SendMessage(CmdProvider.getKeyPartyCmd(1, DialerPhoneType.enVoIP) + " " + _lstActiveCalls[iMyCidId - 1].ID, bCheckKey: true);
                             _BoxManager._Socket_SendMessage(CmdProvider.getKeyConferenceCmd(1, DialerPhoneType.enVoIP) + " " + _activeCallSelectedItem.ID, bCheckKey: true);
                             _BoxManager._Socket_SendMessage(CmdProvider.getKeyConferenceCmd(1, DialerPhoneType.enVoIP), bCheckKey: true);
 

@@ -35,14 +35,14 @@ namespace LorneDex
                         iLastId = _lstPhoneBookContacts.Where(x => x.IsExpanded == false).ToList().Last().Id;
                     }
 
-                    // Expanded entries are dropped before the merge so that only real contacts are
-                    // matched and saved. They are rebuilt by CreateExpandedContactsList further
-                    // down.
-                    _lstExpandedContacts.Clear();
-                    _lstPhoneBookContacts.RemoveAll(item => item.IsExpanded == true);
-
                     List<Contact> lstContacts = null;
                     HandlerCSV.ImportContacts(sFileName, iLastId, out lstContacts);
+
+                    // Expanded entries are dropped before the merge so that only real contacts are
+                    // matched and saved. They are rebuilt by CreateExpandedContactsList further
+                    // down. The file is read first, so a file that fails to import leaves them.
+                    _lstExpandedContacts.Clear();
+                    _lstPhoneBookContacts.RemoveAll(item => item.IsExpanded == true);
 
                     foreach (Contact contact in lstContacts)
                     {
@@ -121,12 +121,14 @@ namespace LorneDex
                     // The list view is rebuilt using the sort option currently selected in the
                     // sort selector.
                     SortEntry selectedPhoneBookItem = sortPhoneBookListView.SelectedItem as SortEntry;
-                    UpdatePhoneBookListView(selectedPhoneBookItem.Id);
+                    if (selectedPhoneBookItem != null)
+                        UpdatePhoneBookListView(selectedPhoneBookItem.Id);
 
                     lstviewFavorites.Items.Refresh();
                     System.Windows.Data.CollectionViewSource.GetDefaultView(lstviewFavorites.ItemsSource).Refresh();
                     SortEntry selectedFavoritesItem = sortFavoritesListView.SelectedItem as SortEntry;
-                    UpdateFavouritesListView(selectedFavoritesItem.Id);
+                    if (selectedFavoritesItem != null)
+                        UpdateFavouritesListView(selectedFavoritesItem.Id);
 
                     MessageBox.Show(Properties.Resources.sResImportContactsSucceeded, Properties.Resources.sAppCaption, MessageBoxButton.OK, MessageBoxImage.Asterisk);
                 }
@@ -947,7 +949,8 @@ namespace LorneDex
                     CreateExpandedContactsList(false);
                     lstviewPhoneBook.Items.Refresh();
                     SortEntry selectedItem = sortPhoneBookListView.SelectedItem as SortEntry;
-                    UpdatePhoneBookListView(selectedItem.Id);
+                    if (selectedItem != null)
+                        UpdatePhoneBookListView(selectedItem.Id);
 
                     UpdateFavoriteListsAcoordingToContactStatus(newContact);
 
@@ -972,7 +975,8 @@ namespace LorneDex
                         }
 
                         SortEntry selectedFavItem = sortFavoritesListView.SelectedItem as SortEntry;
-                        UpdateFavouritesListView(selectedFavItem.Id);
+                        if (selectedFavItem != null)
+                            UpdateFavouritesListView(selectedFavItem.Id);
                     }
                 }
             }

@@ -88,13 +88,19 @@ namespace LorneDex.Converters
             }            
         }
 
+        [System.Runtime.InteropServices.DllImport("gdi32.dll")]
+        static extern bool DeleteObject(IntPtr hObject);
+
         /// <summary>
         /// Every call creates a new GDI bitmap handle through GetHbitmap and a fresh BitmapSource;
-        /// the handle is not released here.
+        /// the BitmapSource holds a copy, so the handle is deleted once it is made.
         /// </summary>
         private ImageSource ConvertBitmap(Bitmap bitmap)
         {
-          return System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(bitmap.GetHbitmap(), IntPtr.Zero, System.Windows.Int32Rect.Empty, System.Windows.Media.Imaging.BitmapSizeOptions.FromEmptyOptions());
+          IntPtr hBitmap = bitmap.GetHbitmap();
+          ImageSource source = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(hBitmap, IntPtr.Zero, System.Windows.Int32Rect.Empty, System.Windows.Media.Imaging.BitmapSizeOptions.FromEmptyOptions());
+          DeleteObject(hBitmap);
+          return source;
         }
 
         /// <summary>
