@@ -1022,7 +1022,8 @@ namespace LorneDex
                     case "SETTINGS":
                         if (String.Compare(sLeaf, "DISPLAY_NAME", true) == 0)
                         {
-                            lineInfo[0].RegisteredName = sValue;
+                            // A name of several words keeps them all.
+                            lineInfo[0].RegisteredName = (sValue + " " + sValueAppend).TrimEnd();
                             bRet = true;
                             lineInfo[0].IsRegnameUnknown = false;
                         }

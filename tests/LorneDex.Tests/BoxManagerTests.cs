@@ -73,6 +73,16 @@ namespace LorneDex.Tests
         }
 
         [Fact]
+        public void TheDisplayNameKeepsAllItsWords()
+        {
+            Connect(FakeBox.Connection(_box.Port));
+
+            _box.Reply("EP UA 1 SETTINGS DISPLAY_NAME Front Desk");
+
+            Assert.Equal("Front Desk", FakeBox.Next(_states).lineInfo.RegisteredName);
+        }
+
+        [Fact]
         public void EachLineBeforeOnePromptIsParsedOnItsOwn()
         {
             Connect(FakeBox.Connection(_box.Port));
