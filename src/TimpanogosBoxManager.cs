@@ -786,12 +786,13 @@ namespace LorneDex
                 sb.Append(arrString[i]);
             }
 
-            // Remove extra spaces. A line end stays, after a space, so each line is split off as
-            // a fragment of its own and a value that ends in E is not read as the "E=>" prompt.
+            // Remove extra spaces and line ends at either end. A line end inside stays, after a
+            // space, so each line is split off as a fragment of its own and a value that ends in E
+            // is not read as the "E=>" prompt.
             sResultMsg = sb.ToString();
             sResultMsg = sResultMsg.Replace("\r", "");
             sResultMsg = sResultMsg.Replace("\n", " \n");
-            sResultMsg = sResultMsg.Trim(new Char[] { ' ' });
+            sResultMsg = sResultMsg.Trim(new Char[] { ' ', '\n' });
 
             string sKeyWord = "=>";
 
