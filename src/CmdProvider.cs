@@ -1092,7 +1092,6 @@ namespace LorneDex
             iLinePartyActiveDuration = 0;
             iLinePartyHoldDuration = 0;
             iLinePartyDigit = -1;
-            String sInitial = sStatus;
             // The "sip:" prefix is removed before splitting on ':' so that the scheme's colon does
             // not shift the state, digit and duration fields out of place.
             sStatus = sStatus.Replace("sip:", "");

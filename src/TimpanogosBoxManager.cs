@@ -840,8 +840,9 @@ namespace LorneDex
         }
 
         /// <summary>
-        /// Splits the reply on the "=&gt;" prompt and on line ends and dispatches each fragment. Special notices
-        /// (mute, do-not-disturb, volume) are matched first and skip to the next fragment.
+        /// Splits the reply on the "=&gt;" prompt and on line ends and dispatches each fragment.
+        /// Special notices (mute, do-not-disturb, volume) are matched first and skip to the next
+        /// fragment.
         /// Everything else is then filtered by the connection key and parsed as line state. The UI
         /// is notified once at the end, and only if some fragment changed line state.
         /// </summary>
