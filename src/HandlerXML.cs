@@ -446,7 +446,7 @@ namespace LorneDex
             lstFavoriteContacts = new List<Contact>();
 
             Contact c = null;
-            PhoneEntry e911 = null;
+            PhoneEntry p = null;
 
             try
             {
@@ -469,7 +469,7 @@ namespace LorneDex
                                     {
                                         // Store the last phone entry of the previous contact
                                         // before it is listed.
-                                        if (e911 != null) { c.LstPhoneEntries.Add(e911); e911 = null; }
+                                        if (p != null) { c.LstPhoneEntries.Add(p); p = null; }
                                         lstContacts.Add(c);
                                         // The favourites list holds the same Contact instances as
                                         // the full list, not copies.
@@ -524,27 +524,27 @@ namespace LorneDex
                                     break;
 
                                 case "PhoneEntry":
-                                    if (e911 != null && c != null)
+                                    if (p != null && c != null)
                                     {
-                                        c.LstPhoneEntries.Add(e911);
+                                        c.LstPhoneEntries.Add(p);
                                     }
-                                    e911 = new PhoneEntry();
+                                    p = new PhoneEntry();
                                     break;
 
                                 case "PhoneNumber":
-                                    e911.PhoneNumber = reader.ReadString();
+                                    p.PhoneNumber = reader.ReadString();
                                     break;
 
                                 case "PhoneDesignation":
-                                    e911.EnPhoneType = EnumEx.GetValueFromDescription<PhoneType>(reader.ReadString());
+                                    p.EnPhoneType = EnumEx.GetValueFromDescription<PhoneType>(reader.ReadString());
                                     break;
 
                                 case "SpdDial":
-                                    e911.SpdDial = Convert.ToInt32(reader.ReadString());
+                                    p.SpdDial = Convert.ToInt32(reader.ReadString());
                                     break;
 
                                 case "IsDefaultNumber":
-                                    e911.IsDefaultNumber = String.Equals(reader.ReadString(), "True") ? true : false;
+                                    p.IsDefaultNumber = String.Equals(reader.ReadString(), "True") ? true : false;
                                     break;
 
                                 #endregion Phone Book
@@ -558,7 +558,7 @@ namespace LorneDex
                     if (c != null)
                     {
                         // The last contact has no following start tag, so it is stored here.
-                        if (e911 != null) { c.LstPhoneEntries.Add(e911); }
+                        if (p != null) { c.LstPhoneEntries.Add(p); }
                         lstContacts.Add(c);
                         if (c.IsFavorite)
                             lstFavoriteContacts.Add(c);
