@@ -620,7 +620,7 @@ namespace LorneDex
         public static Boolean parseBoxMessage(String sMsg, List<Line> lineInfo, Connections connection, out int iLineNumber, out Boolean bUpdateConnectionIndicator)
         {
             Boolean bRet = false;
-            int talk = 1;
+            int iFirstPartyNumber = 1;
             iLineNumber = -1;
             bUpdateConnectionIndicator = false;
             String sProduct = String.Empty;
@@ -842,7 +842,7 @@ namespace LorneDex
                                 {
                                     String[] sTokenArr = sValue.Split(';');
                                     // The value must be exactly "<party number>;<state string>".
-                                    // Party numbers start at 1 here (talk), so party 1 updates
+                                    // Party numbers start at iFirstPartyNumber (1), so party 1 updates
                                     // list index 0.
                                     if (sTokenArr.Count() == 2)
                                     {
@@ -853,7 +853,7 @@ namespace LorneDex
                                         long iLinePartyDigit = -1;
                                         int iPartyNumber;
                                         if (!Int32.TryParse(sTokenArr[0], out iPartyNumber) ||
-                                            iPartyNumber - talk < 0 || iPartyNumber - talk >= lineInfo[0].LstLineParties.Count)
+                                            iPartyNumber - iFirstPartyNumber < 0 || iPartyNumber - iFirstPartyNumber >= lineInfo[0].LstLineParties.Count)
                                         {
                                             return false;
                                         }
@@ -865,8 +865,8 @@ namespace LorneDex
                                             // Only the state and the call party are updated from a
                                             // state change; durations and digits wait for the next
                                             // active-parties reply.
-                                            lineInfo[0].LstLineParties[iPartyNumber - talk].EnLinePartyState = enLineParty;
-                                            lineInfo[0].LstLineParties[iPartyNumber - talk].CallParty = sCallParty;
+                                            lineInfo[0].LstLineParties[iPartyNumber - iFirstPartyNumber].EnLinePartyState = enLineParty;
+                                            lineInfo[0].LstLineParties[iPartyNumber - iFirstPartyNumber].CallParty = sCallParty;
                                             bRet = true;
                                         }
                                         else
