@@ -1179,14 +1179,13 @@ namespace LorneDex
             return bRet;
         }
 
-        private static String ParseCallParty(String callPartySStatus)
+        private static String ParseCallParty(String sStatus)
         {
             // Takes the second field only, so a value like "ACTIVE:user@host:12:0" gives
             // "user@host" without the durations. The caller has already removed the "sip:"
             // prefix. Index 1 exists because the caller only calls this when the split gave more
             // than one token.
-            var callParty = callPartySStatus.Split(':')[1];
-            return callParty;
+            return sStatus.Split(':')[1];
         }
 
         private static String ParseCallerID(String PV)
