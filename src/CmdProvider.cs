@@ -329,7 +329,7 @@ namespace LorneDex
             return prepareCmdString(iLine, enType, TELCO_NOTIFICATION_IN_COMMING_CALL);
         }
 
-        public static String getNotificationCallerIdlCmd(int iLine = 1, DialerPhoneType enType = DialerPhoneType.enTelco)
+        public static String getNotificationCallerIdCmd(int iLine = 1, DialerPhoneType enType = DialerPhoneType.enTelco)
         {
             return prepareCmdString(iLine, enType, TELCO_NOTIFICATION_CALLER_ID);
         }
