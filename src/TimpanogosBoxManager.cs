@@ -358,7 +358,7 @@ namespace LorneDex
 
             var e = new TimpanogosManagerEventArgs();
             e.bOnline = online;
-            OnLineSatetChanged(e);
+            OnOnlineStateChanged(e);
         }
 
         private void _Socket_ErrorSendingPacket(byte[] packet, string message)
@@ -584,7 +584,7 @@ namespace LorneDex
                     e.bOnline = true;
                     // Serial ports have no online handshake, so online is reported as soon as
                     // listening starts.
-                    OnLineSatetChanged(e);
+                    OnOnlineStateChanged(e);
                 }
             }
             catch (Exception ex)
@@ -1309,7 +1309,7 @@ namespace LorneDex
         }
 
         public event TimpanogosManagerEventHandler _onlineStateChanged;
-        protected virtual void OnLineSatetChanged(TimpanogosManagerEventArgs e)
+        protected virtual void OnOnlineStateChanged(TimpanogosManagerEventArgs e)
         {
             if (_onlineStateChanged != null)
                 _onlineStateChanged(this, e);
