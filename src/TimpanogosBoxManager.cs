@@ -1224,8 +1224,7 @@ namespace LorneDex
                                                 // Add additional calls to favorites
                                                 if (_enAppState == AppDialerState.enAddNewCall)
                                                 {
-                                                    int iTemp = 0;
-                                                    if (!_lstLines[0].IsLineOffHookState(out iTemp))
+                                                    if (!_lstLines[0].IsLineOffHookState(out _))
                                                     {
                                                         _enAppState = AppDialerState.enInCall;
                                                     }
