@@ -878,22 +878,22 @@ namespace LorneDex
                             var arg = new BoxSpecialNotificationsEventArgs();
 
                             // Mute
-                            string sCleanMute = item.Trim(new Char[] { ' ' });
+                            string sCleanItem = item.Trim(new Char[] { ' ' });
                             // First case - as GET VOLUME command
-                            if (String.Compare(_ConnectionObj.MuteActiveNotification, sCleanMute, true) == 0 ||
-                                String.Compare("EP " + MicroGroupName + " LEVEL MUTE 1", sCleanMute, true) == 0)
+                            if (String.Compare(_ConnectionObj.MuteActiveNotification, sCleanItem, true) == 0 ||
+                                String.Compare("EP " + MicroGroupName + " LEVEL MUTE 1", sCleanItem, true) == 0)
                             {
                                 arg.enBoxSpecialNotifications = BoxSpecialNotifications.enMicMuted;
-                                arg.sMessage = sCleanMute;
+                                arg.sMessage = sCleanItem;
                                 OnSpecialNotificationReceived(arg);
                                 continue;
                             }
 
-                            if (String.Compare(_ConnectionObj.MuteInActiveNotification, sCleanMute, true) == 0 ||
-                                String.Compare("EP " + MicroGroupName + " LEVEL MUTE 0", sCleanMute, true) == 0)
+                            if (String.Compare(_ConnectionObj.MuteInActiveNotification, sCleanItem, true) == 0 ||
+                                String.Compare("EP " + MicroGroupName + " LEVEL MUTE 0", sCleanItem, true) == 0)
                             {
                                 arg.enBoxSpecialNotifications = BoxSpecialNotifications.enMicActive;
-                                arg.sMessage = sCleanMute;
+                                arg.sMessage = sCleanItem;
                                 OnSpecialNotificationReceived(arg);
                                 continue;
                             }
@@ -905,21 +905,21 @@ namespace LorneDex
                             // by " 0", " 1" or " 2". The key is built the same way outgoing
                             // commands are rewritten. For example, with an EPN VoIP label of 3,
                             // "EP UA 1 " becomes "EP UA 3 ".
-                            if (String.Compare(sDndKey + " 0", sCleanMute, true) == 0)
+                            if (String.Compare(sDndKey + " 0", sCleanItem, true) == 0)
                             {
                                 arg.enBoxSpecialNotifications = BoxSpecialNotifications.enDNDNotSet;
                                 OnSpecialNotificationReceived(arg);
                                 continue;
                             }
 
-                            if (String.Compare(sDndKey + " 1", sCleanMute, true) == 0)
+                            if (String.Compare(sDndKey + " 1", sCleanItem, true) == 0)
                             {
                                 arg.enBoxSpecialNotifications = BoxSpecialNotifications.enDNDMute;
                                 OnSpecialNotificationReceived(arg);
                                 continue;
                             }
 
-                            if (String.Compare(sDndKey + " 2", sCleanMute, true) == 0)
+                            if (String.Compare(sDndKey + " 2", sCleanItem, true) == 0)
                             {
                                 arg.enBoxSpecialNotifications = BoxSpecialNotifications.enDNDReject;
                                 OnSpecialNotificationReceived(arg);
@@ -927,9 +927,9 @@ namespace LorneDex
                             }
 
                             // Query volume
-                            if (!string.IsNullOrEmpty(_ConnectionObj.VolumeSliderQueryMin) && sCleanMute.Contains(_ConnectionObj.VolumeSliderQueryMin.ToUpper()))
+                            if (!string.IsNullOrEmpty(_ConnectionObj.VolumeSliderQueryMin) && sCleanItem.Contains(_ConnectionObj.VolumeSliderQueryMin.ToUpper()))
                             {
-                                string[] sSplitMinValue = sCleanMute.Split(new char[] { ' ' });
+                                string[] sSplitMinValue = sCleanItem.Split(new char[] { ' ' });
                                 if (sSplitMinValue.Count() > 1)
                                 {
                                     double dMinCurrentVol = 0.0;
@@ -947,9 +947,9 @@ namespace LorneDex
                                 continue;
                             }
 
-                            if (!string.IsNullOrEmpty(_ConnectionObj.VolumeSliderQueryMax) && sCleanMute.Contains(_ConnectionObj.VolumeSliderQueryMax.ToUpper()))
+                            if (!string.IsNullOrEmpty(_ConnectionObj.VolumeSliderQueryMax) && sCleanItem.Contains(_ConnectionObj.VolumeSliderQueryMax.ToUpper()))
                             {
-                                string[] sSplitMaxValue = sCleanMute.Split(new char[] { ' ' });
+                                string[] sSplitMaxValue = sCleanItem.Split(new char[] { ' ' });
                                 if (sSplitMaxValue.Count() > 1)
                                 {
                                     double dMaxCurrentVol = 0.0;
@@ -970,14 +970,14 @@ namespace LorneDex
                             // "LEVEL MAX_GAIN" and "LEVEL MIN_GAIN" replies overwrite the volume
                             // range bounds from their last token. They do not raise any UI
                             // notification.
-                            string[] arrCleanMute = sCleanMute.Split(new char[] { ' ' });
+                            string[] arrCleanItem = sCleanItem.Split(new char[] { ' ' });
                             // Second case - as external control commands
-                            if (sCleanMute.Contains("LEVEL MAX_GAIN"))
+                            if (sCleanItem.Contains("LEVEL MAX_GAIN"))
                             {
                                 // [SNC] EP UA 1 LEVEL MAX_GAIN 22
                                 // Case 1
                                 double dMaxVol = 0.0;
-                                if (!Double.TryParse(arrCleanMute.Last(), out dMaxVol))
+                                if (!Double.TryParse(arrCleanItem.Last(), out dMaxVol))
                                 {
                                     // Unable to parse last number
                                     continue;
@@ -989,12 +989,12 @@ namespace LorneDex
                                 continue;
                             }
 
-                            if (sCleanMute.Contains("LEVEL MIN_GAIN"))
+                            if (sCleanItem.Contains("LEVEL MIN_GAIN"))
                             {
                                 // [SNC] EP UA 1 LEVEL MIN_GAIN -9000
                                 // Case 1
                                 double dMinVol = 0.0;
-                                if(!Double.TryParse(arrCleanMute.Last(), out dMinVol))
+                                if(!Double.TryParse(arrCleanItem.Last(), out dMinVol))
                                 {
                                     // Unable to parse last number
                                     continue;
@@ -1011,22 +1011,22 @@ namespace LorneDex
                             // fragment.
                             if (SpeakerGroupName != string.Empty)
                             {
-                                if (sCleanMute.Contains("RAMP " + SpeakerGroupName))
+                                if (sCleanItem.Contains("RAMP " + SpeakerGroupName))
                                 {
                                     // [SNC] RAMP OUTPUT 22.44 18000 LINEAR 0
                                     // Case 1
                                     arg.enBoxSpecialNotifications = BoxSpecialNotifications.enVolumeUp;
-                                    arg.sMessage = sCleanMute;
+                                    arg.sMessage = sCleanItem;
 
                                     OnSpecialNotificationReceived(arg);
 
                                     continue;
                                 }
 
-                                if (sCleanMute.Contains("EP " + SpeakerGroupName))
+                                if (sCleanItem.Contains("EP " + SpeakerGroupName))
                                 {
                                     // Case 2 - External control commands
-                                    string sCleanedValue = sCleanMute.Replace("EP " + SpeakerGroupName + " LEVEL GAIN ", "");
+                                    string sCleanedValue = sCleanItem.Replace("EP " + SpeakerGroupName + " LEVEL GAIN ", "");
                                     try
                                     {
                                         string[] arrOutputValue = sCleanedValue.Split(new char[] { ' ' });
@@ -1066,11 +1066,11 @@ namespace LorneDex
                                     int iIndex = _ConnectionObj.LstVolumeControlCommands[0].VolumeSliderChangedNotification.IndexOf('*');
                                     if(iIndex > 0) 
                                     {
-                                        if(sCleanMute.Contains(_ConnectionObj.LstVolumeControlCommands[0].VolumeSliderChangedNotification.Substring(0, iIndex)))
+                                        if(sCleanItem.Contains(_ConnectionObj.LstVolumeControlCommands[0].VolumeSliderChangedNotification.Substring(0, iIndex)))
                                         {
                                             // [SNC] RAMP OUTPUT 7 LEVEL 22.44 18000 LINEAR 0
                                             // Case 3 - Commands from dsp-config file on Intercom-Box
-                                            string sCleanedValue = sCleanMute.Replace(_ConnectionObj.LstVolumeControlCommands[0].VolumeSliderChangedNotification.Substring(0, iIndex), "").Trim();
+                                            string sCleanedValue = sCleanItem.Replace(_ConnectionObj.LstVolumeControlCommands[0].VolumeSliderChangedNotification.Substring(0, iIndex), "").Trim();
                                             try
                                             {
                                                 string[] arrOutputValue = sCleanedValue.Split(new char[] { ' ' });
@@ -1094,12 +1094,12 @@ namespace LorneDex
                                         }
 
                                         // Case 3 - Commands from dsp-config file on Intercom-Box
-                                        if (sCleanMute != null && sCleanMute.Contains("RAMP OUTPUT " + (_ConnectionObj.IsEPN ? _ConnectionObj.Telco_VoIP_EPN_Label : _ConnectionObj.Telco_VoIP_Label)))
+                                        if (sCleanItem != null && sCleanItem.Contains("RAMP OUTPUT " + (_ConnectionObj.IsEPN ? _ConnectionObj.Telco_VoIP_EPN_Label : _ConnectionObj.Telco_VoIP_Label)))
                                         {
                                             // [SNC] RAMP OUTPUT 22.44 18000 LINEAR 0
 
                                             arg.enBoxSpecialNotifications = BoxSpecialNotifications.enVolumeUp;
-                                            arg.sMessage = sCleanMute;
+                                            arg.sMessage = sCleanItem;
 
                                             OnSpecialNotificationReceived(arg);
 
@@ -1110,9 +1110,9 @@ namespace LorneDex
                             }
 
                             // This condition have to be the last
-                            if (!string.IsNullOrEmpty(_ConnectionObj.VolumeSliderQueryCurrent) && sCleanMute.IndexOf(_ConnectionObj.VolumeSliderQueryCurrent) == 0)
+                            if (!string.IsNullOrEmpty(_ConnectionObj.VolumeSliderQueryCurrent) && sCleanItem.IndexOf(_ConnectionObj.VolumeSliderQueryCurrent) == 0)
                             {
-                                string sCleanedValue = sCleanMute.Replace(_ConnectionObj.VolumeSliderQueryCurrent, "").Trim();
+                                string sCleanedValue = sCleanItem.Replace(_ConnectionObj.VolumeSliderQueryCurrent, "").Trim();
                                 try
                                 {
                                     string[] arrOutputValue = sCleanedValue.Split(new char[] { ' ' });
