@@ -269,8 +269,7 @@ namespace LorneDex
                 {
                     if (_iActiveCallShift != 0)
                     {
-                        TimeSpan iACSec = TimeSpan.FromSeconds(_iActiveCallShift);
-                        diff = diff.Add(iACSec);
+                        diff = diff.Add(TimeSpan.FromSeconds(_iActiveCallShift));
                     }
                     item.DurationInSeconds = Convert.ToInt32(diff.TotalSeconds);
                     item.CallDuration = string.Format(CALL_DURATION_FORMAT, diff);
@@ -303,8 +302,7 @@ namespace LorneDex
                     // _iHoldCallShift = 45, the first update shows about 00:00:45.
                     if (_iHoldCallShift != 0)
                     {
-                        TimeSpan iHSec = TimeSpan.FromSeconds(_iHoldCallShift);
-                        _dtHoldStart = _dtHoldStart.Subtract(iHSec);
+                        _dtHoldStart = _dtHoldStart.Subtract(TimeSpan.FromSeconds(_iHoldCallShift));
                         _iHoldCallShift = 0;
                     }
                 }
