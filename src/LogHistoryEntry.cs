@@ -106,9 +106,7 @@ namespace LorneDex
                 // e.g. 125 seconds gives "00:02:05".
                 if (_iCallDuration > 0 || this._enCallHistoryType != CallHistoryType.enMissed)
                 {
-                    TimeSpan ts = new TimeSpan();
-                    ts = TimeSpan.FromSeconds(_iCallDuration);
-                    return ts.ToString();
+                    return TimeSpan.FromSeconds(_iCallDuration).ToString();
                 }
                 else
                     return "-- | -- | --";
