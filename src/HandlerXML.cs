@@ -162,7 +162,7 @@ namespace LorneDex
                             // An object is only complete when the next start tag of its kind or
                             // the end of the document arrives. That is why the pending volume and
                             // custom commands are flushed before their connection is stored.
-                            switch (reader.Name.ToString())
+                            switch (reader.Name)
                             {
                                 #region Timpanogos
 
@@ -460,7 +460,7 @@ namespace LorneDex
                     {
                         if (reader.IsStartElement())
                         {
-                            switch (reader.Name.ToString())
+                            switch (reader.Name)
                             {
                                 #region Phone Book
 
@@ -636,7 +636,7 @@ namespace LorneDex
                     {
                         if (reader.IsStartElement())
                         {
-                            switch (reader.Name.ToString())
+                            switch (reader.Name)
                             {
                                 case "SortPhoneBookEntriesBy":
                                     settingsObj.EnSortPhoneBookBy = EnumEx.GetValueFromDescription<SortPhoneBookBy>(reader.ReadString());
@@ -763,8 +763,7 @@ namespace LorneDex
                     {
                         if (reader.IsStartElement())
                         {
-                            string sStartName = reader.Name.ToString();
-                            switch (sStartName)
+                            switch (reader.Name)
                             {
                                 case _sSingleLogHistoryStartElement:
                                     if (l != null)
