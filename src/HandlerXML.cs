@@ -226,12 +226,12 @@ namespace LorneDex
 
                                 case "AutoConnectOnStartup":
                                     if (cons != null)
-                                        cons.AutoConnect = String.Equals(reader.ReadString(), "True") ? true : false;
+                                        cons.AutoConnect = String.Equals(reader.ReadString(), "True");
                                     break;
 
                                 case "IsEPN":
                                     if (cons != null)
-                                        cons.IsEPN = String.Equals(reader.ReadString(), "True") ? true : false;
+                                        cons.IsEPN = String.Equals(reader.ReadString(), "True");
                                     break;
 
                                 case "VolumeSliderQueryCurrent":
@@ -515,7 +515,7 @@ namespace LorneDex
 
                                 case "IsFavorite":
                                     if (c != null)
-                                        c.IsFavorite = String.Equals(reader.ReadString(), "True") ? true : false;
+                                        c.IsFavorite = String.Equals(reader.ReadString(), "True");
                                     break;
 
                                 case "CallFrequency":
@@ -544,7 +544,7 @@ namespace LorneDex
                                     break;
 
                                 case "IsDefaultNumber":
-                                    p.IsDefaultNumber = String.Equals(reader.ReadString(), "True") ? true : false;
+                                    p.IsDefaultNumber = String.Equals(reader.ReadString(), "True");
                                     break;
 
                                 #endregion Phone Book
@@ -643,7 +643,7 @@ namespace LorneDex
                                     break;
 
                                 case "ExpandPhoneBookEntries":
-                                    settingsObj.ExpandPhoneBookEntries = String.Equals(reader.ReadString(), "True") ? true : false;
+                                    settingsObj.ExpandPhoneBookEntries = String.Equals(reader.ReadString(), "True");
                                     break;
 
                                 case "DateFormat":
@@ -659,7 +659,7 @@ namespace LorneDex
                                     break;
 
                                 case "AutomaticalyManageFavorites":
-                                    settingsObj.AutomaticalyManageFavorites = String.Equals(reader.ReadString(), "True") ? true : false;
+                                    settingsObj.AutomaticalyManageFavorites = String.Equals(reader.ReadString(), "True");
                                     break;
 
                                 case "DefaultHomeScreen":
