@@ -58,11 +58,11 @@ namespace LorneDex
                 using (XmlWriter writer = XmlWriter.Create(sFile + ".tmp"))
                 {
                     writer.WriteStartDocument();
-                    writer.WriteStartElement("Connections");
+                    writer.WriteStartElement(_sConnectionsStartElement);
 
                     foreach (Connections cons in lstConnections)
                     {
-                        writer.WriteStartElement("Connection");
+                        writer.WriteStartElement(_sSingleConnectionStartElement);
                         writer.WriteElementString("Id", cons.Id.ToString());
                         writer.WriteElementString("ConnectionName", cons.ConnectionName);
                         writer.WriteElementString("ConnectionIP", cons.ConnectionIP);
@@ -714,7 +714,7 @@ namespace LorneDex
 
                     foreach (LogHistoryEntry l in lstCallLogs)
                     {
-                        writer.WriteStartElement("CallLog");
+                        writer.WriteStartElement(_sSingleLogHistoryStartElement);
                         writer.WriteElementString("Id", l.Id.ToString());
                         writer.WriteElementString("ContactId", l.ContactId.ToString());
                         writer.WriteElementString("CallerPhoneNumber", l.CallerPhoneNumber);
