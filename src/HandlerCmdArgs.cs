@@ -110,9 +110,7 @@ namespace LorneDex
                     // throws, and the method returns false.
                     for (i = 0; i < lenArgs; ++i)
                     {
-                        String str = args[i];
-
-                        switch (str)
+                        switch (args[i])
                         {
                             case "-AC":
                             case "-ac":
