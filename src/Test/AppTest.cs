@@ -35,8 +35,7 @@ namespace LorneDex.Test{
             if (++_prepareCount > 1) {
                 // Once every command is sent the timer keeps ticking but does nothing.
                 if (_count < _commands.Count) {
-                    string comm = _commands[_count];
-                    TimpanogosBoxManager.INSTANCE.AnalyzeTimpanogosBoxMessage(comm);
+                    TimpanogosBoxManager.INSTANCE.AnalyzeTimpanogosBoxMessage(_commands[_count]);
                     ++_count;
                 }
             }
