@@ -107,16 +107,16 @@ namespace LorneDex
         {
             try
             {
-                String _sSaveFirst = "";
-                String _sSaveLast = "";
+                String sSaveFirst = "";
+                String sSaveLast = "";
 
                 // The last character of both first and last name is dropped while the name is
                 // built, then restored below, e.g. "Anna*" is used as "Anna". Both names need at
                 // least one character here, or Remove throws.
                 if (_IsExpanded)
                 {
-                    _sSaveFirst = _sFirstName;
-                    _sSaveLast = _sLastName;
+                    sSaveFirst = _sFirstName;
+                    sSaveLast = _sLastName;
 
                     _sFirstName = _sFirstName.Remove(_sFirstName.Length - 1);
                     _sLastName = _sLastName.Remove(_sLastName.Length - 1);
@@ -285,8 +285,8 @@ namespace LorneDex
                 // Puts back the full names saved before trimming.
                 if (_IsExpanded)
                 {
-                    _sFirstName = _sSaveFirst;
-                    _sLastName = _sSaveLast;
+                    _sFirstName = sSaveFirst;
+                    _sLastName = sSaveLast;
                 }
             }
             catch (Exception ex)
