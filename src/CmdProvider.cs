@@ -685,7 +685,7 @@ namespace LorneDex
                             case "REG_STATUS":
                                 lineInfo[0].EnLineRegistryStatus = EnumEx.GetValueFromDescription<LineRegistryStatus>(sValue);
                                 bUpdateConnectionIndicator = true;
-                                lineInfo[0].IsRegststusUnknown = false;
+                                lineInfo[0].IsRegStatusUnknown = false;
                                 bRet = true;
                                 break;
 
@@ -694,7 +694,7 @@ namespace LorneDex
                                 // description, since this reply carries no status value.
                                 lineInfo[0].EnLineRegistryStatus = EnumEx.GetValueFromDescription<LineRegistryStatus>(sLeaf);
                                 bUpdateConnectionIndicator = true;
-                                lineInfo[0].IsRegststusUnknown = false;
+                                lineInfo[0].IsRegStatusUnknown = false;
                                 bRet = true;
                                 break;
 

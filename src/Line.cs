@@ -22,7 +22,7 @@ namespace LorneDex
         public bool IsRegnameUnknown { get; set; } = true;
         public bool IsActivePartiesUnknown { get; set; } = true;
         public bool IsCallForwardStatusUnknown { get; set; } = true;
-        public bool IsRegststusUnknown { get; set; } = true;
+        public bool IsRegStatusUnknown { get; set; } = true;
         public bool IsHookStatusUnknown { get; set; } = true;
         public bool IsHookDurationUnknown { get; set; } = true;
         public bool IsDirectionUnknown { get; set; } = true;

@@ -432,7 +432,7 @@ namespace LorneDex {
 
                             // Registration status is asked last, so the indicator update below
                             // always has a known status.
-                            if (e.lineInfo.IsRegststusUnknown)
+                            if (e.lineInfo.IsRegStatusUnknown)
                             {
                                 this._BoxManager._Socket_SendMessage(CmdProvider.getInquireRegStatusCmd(1, DialerPhoneType.enVoIP), true);
                                 return;

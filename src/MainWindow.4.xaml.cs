@@ -225,7 +225,7 @@ namespace LorneDex
             if (enType == DialerPhoneType.enVoIP)
             {
                 sbApi.Append("\r\n IsRegstatusUnknow -- ");
-                sbApi.Append(e.lineInfo.IsRegststusUnknown);
+                sbApi.Append(e.lineInfo.IsRegStatusUnknown);
                 sbApi.Append("\r\n IsRegnameUnknow -- ");
                 sbApi.Append(e.lineInfo.IsRegnameUnknown);
                 sbApi.Append("\r\n IsActivePartiesUnknow -- ");
