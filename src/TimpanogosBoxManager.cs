@@ -313,7 +313,7 @@ namespace LorneDex
         /// <summary>
         /// This method returns free party line number
         /// </summary>
-        /// <returns>Two digits based line number where fist digit is line number and second is Line Party number</returns>
+        /// <returns>The 1-based number of the first idle party of line 1, or -1 when there is no line or no idle party</returns>
         public int GetFreePartyLineNumber()
         {
             int iFreePartyLineNumber = -1;
