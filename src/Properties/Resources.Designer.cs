@@ -568,7 +568,7 @@ namespace LorneDex.Properties {
         }
         
         /// <summary>
-        ///   Looks up the localized application caption.
+        ///   Looks up a localized string similar to LorneDex.
         /// </summary>
         public static string sAppCaption {
             get {
@@ -622,7 +622,7 @@ namespace LorneDex.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar To delete a connection entry, select one from the list then press and hold the &apos;pencil edit&apos; button then press the &apos;delete&apos; button below.
+        ///   Looks up a localized string similar to To delete a connection entry, select one from the list, then press and hold the edit (&apos;pencil&apos;) button, then press the delete button below..
         /// </summary>
         public static string sDeleteConnectionError {
             get {
@@ -793,7 +793,7 @@ namespace LorneDex.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Connecting to {0}:{1}.
+        ///   Looks up a localized string similar to CONNECTING....
         /// </summary>
         public static string sResConnectionConnecting {
             get {
@@ -802,7 +802,7 @@ namespace LorneDex.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Disconnected from {0}:{1}.
+        ///   Looks up a localized string similar to Disconnected.
         /// </summary>
         public static string sResConnectionDisconnected {
             get {
@@ -811,7 +811,7 @@ namespace LorneDex.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to {0}:{1} Offline.
+        ///   Looks up a localized string similar to Offline.
         /// </summary>
         public static string sResConnectionOffline {
             get {
@@ -901,7 +901,7 @@ namespace LorneDex.Properties {
         }
         
         /// <summary>
-        ///    Active Calls.
+        ///   Looks up a localized string similar to Active Calls.
         /// </summary>
         public static string sResLabelActiveCalls {
             get {
@@ -982,7 +982,7 @@ namespace LorneDex.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar To delete a connection entry, select one from the list then press and hold the edit (&apos;pencil&apos;) button then press the delete button below.
+        ///   Looks up a localized string similar to To delete a connection entry, select one from the list then press and hold the edit (&apos;pencil&apos;) button then press the delete button below.
         ///.
         /// </summary>
         public static string sResLabelDelete {
@@ -1145,7 +1145,7 @@ namespace LorneDex.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Defaulted to {0}.
+        ///   Looks up a localized string similar to Call forwarding cannot be changed while a call is active..
         /// </summary>
         public static string sResMsgCallFrwrdBlocked {
             get {
