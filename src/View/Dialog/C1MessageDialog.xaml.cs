@@ -68,8 +68,7 @@ namespace LorneDex.View.Dialog
         {
             // The stock warning icon is turned into a WPF bitmap once content has rendered, so the
             // image is empty until then; Int32Rect.Empty takes the whole icon.
-            System.Windows.Media.ImageSource ics = System.Windows.Interop.Imaging.CreateBitmapSourceFromHIcon(System.Drawing.SystemIcons.Warning.Handle, System.Windows.Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
-            this.imgWarning.Source = ics;
+            this.imgWarning.Source = System.Windows.Interop.Imaging.CreateBitmapSourceFromHIcon(System.Drawing.SystemIcons.Warning.Handle, System.Windows.Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
         }
 
         private void btnDialogOK_Click(object sender, RoutedEventArgs e)
