@@ -213,12 +213,12 @@ namespace LorneDex
             Button currentButton = sender as Button;
             if ( currentButton != null )
             {
-                IEnumerable<CollectionViewGroup> enumerable = lstviewATF.Items.Groups.Cast<CollectionViewGroup>();
+                IEnumerable<CollectionViewGroup> groups = lstviewATF.Items.Groups.Cast<CollectionViewGroup>();
                 string sJumpItemPressed = currentButton.Content as string;
                 // Matches by exact, case-sensitive string equality. With no match this yields
                 // null.
-                CollectionViewGroup groupsToScroll = enumerable.FirstOrDefault( p => ( p.Name as string ) == sJumpItemPressed );
-                lstviewATF.ScrollIntoView( groupsToScroll );
+                CollectionViewGroup groupToScroll = groups.FirstOrDefault( p => ( p.Name as string ) == sJumpItemPressed );
+                lstviewATF.ScrollIntoView( groupToScroll );
 
             }
 
@@ -294,18 +294,18 @@ namespace LorneDex
         private void btnCheckClick( object sender, RoutedEventArgs e )
         {
             CheckBox chkBoxItem = sender as CheckBox;
-            Contact noteItem = chkBoxItem.DataContext as Contact;
-            if ((chkBoxItem.IsChecked == true) && (noteItem != null))
+            Contact contact = chkBoxItem.DataContext as Contact;
+            if ((chkBoxItem.IsChecked == true) && (contact != null))
             {
-                _contactToAdd.Add(noteItem);
+                _contactToAdd.Add(contact);
             }
             else
             {
                 // Unchecking removes the contact only when one with the same Id is held. Remove
                 // itself matches by Equals.
-                if ( _contactToAdd.Any( p => p.Id == noteItem.Id ) )
+                if ( _contactToAdd.Any( p => p.Id == contact.Id ) )
                 {
-                    _contactToAdd.Remove( noteItem );
+                    _contactToAdd.Remove( contact );
                 }
             }
            
