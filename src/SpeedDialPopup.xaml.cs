@@ -106,7 +106,7 @@ namespace LorneDex
             }
         }
 
-        private void callLogDone(object sender, RoutedEventArgs e)
+        private void speedDialDone(object sender, RoutedEventArgs e)
         {
             // With no selection, Done leaves the popup open.
             SortEntry spedEntry = lstviewSpeedDial.SelectedItem as SortEntry;
@@ -119,7 +119,7 @@ namespace LorneDex
             }
         }
 
-        private void callLogCancel(object sender, RoutedEventArgs e)
+        private void speedDialCancel(object sender, RoutedEventArgs e)
         {
             DialogResult = false;
         }
