@@ -39,7 +39,7 @@ namespace LorneDex
 
         private void btnBackSpace_Click(object sender, RoutedEventArgs e)
         {
-            string phoneNumber = lblPhoneNumber.Text.ToString();
+            string phoneNumber = lblPhoneNumber.Text;
 
             if (!string.IsNullOrEmpty(phoneNumber))
             {
