@@ -29,7 +29,7 @@ namespace LorneDex
 
         /// <summary>
         /// The given dictionary is kept by reference for conflict checks. The copy is not read by
-        /// the code shown.
+        /// anything.
         /// </summary>
         public AddEditContactEntry(Dictionary<int, string> lstSpdDial)
         {
@@ -296,8 +296,8 @@ namespace LorneDex
                 {
                     string value = (sender as ComboBox).SelectedItem as string;
                     PhoneEntry entry = (sender as ComboBox).DataContext as PhoneEntry;
-                    // "-" or null does not convert to a number, so the conversion throws. The
-                    // exception is logged and the prompt is skipped.
+                    // "-" does not convert to a number, so the conversion throws; the exception is
+                    // logged and the prompt is skipped. A null converts to 0 and fails the check below.
                     int iIndex = Convert.ToInt32(value);
 
                     if (!string.IsNullOrEmpty(value) && 0 != String.Compare("-", value) && !CheckValidSpeedDial(iIndex))
