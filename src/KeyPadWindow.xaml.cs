@@ -150,8 +150,8 @@ namespace LorneDex
 
         private void btnFlashLightning_Click(object sender, RoutedEventArgs e)
         {
-            // Does not check _boxEngineObj or call state; the button is shown only for the
-            // constructor that takes a manager.
+            // Does not check _boxEngineObj or call state; after the parameterless constructor,
+            // which leaves the button shown, a click would throw.
             _boxEngineObj._Socket_SendMessage(CmdProvider.getDialerHookFlashCmd(1, _enPhoneTYpe), true);
         }
 
