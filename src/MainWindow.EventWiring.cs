@@ -20,12 +20,12 @@ using Size = System.Windows.Size;
 namespace LorneDex
 {
     /// <summary>
-    /// Eine integrierte von XAML definierte Klasse.
+    /// Interaction logic for MainWindow.xaml
     /// </summary>
     public partial class MainWindow : Window
     {
         /// <summary>
-        /// Verbindet die Ereignisse der benannten Elemente mit ihren Handlern.
+        /// Connects the events of the named elements to their handlers.
         /// </summary>
         private void AttachEventHandlers()
         {
