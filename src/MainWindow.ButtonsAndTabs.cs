@@ -7,7 +7,6 @@ namespace LorneDex {
     using System.Windows.Controls;
     using System.Windows.Input;
     using System.Windows.Interop;
-    using System.Windows.Markup;
     using System.Windows.Media;
     using System.Windows.Media.Imaging;
 
@@ -15,7 +14,7 @@ namespace LorneDex {
 
     using log4net;
 
-    public partial class MainWindow : Window, IComponentConnector, IStyleConnector {
+    public partial class MainWindow : Window {
 
         /// <summary>
         /// Filter for the call-log view. With no search text, or when the box shows the placeholder

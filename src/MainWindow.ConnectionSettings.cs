@@ -17,7 +17,7 @@ namespace LorneDex
     /// <summary>
     /// Interaction logic for MainWindow.xaml
     /// </summary>
-    public partial class MainWindow : System.Windows.Window
+    public partial class MainWindow : Window
     {
         // ####################################################################
         // Settings

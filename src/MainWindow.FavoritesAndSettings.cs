@@ -8,7 +8,7 @@ using System.Windows.Data;
 using System.Windows.Input;
 using System.Windows.Media;
 namespace LorneDex {
-	public partial class MainWindow : Window, System.Windows.Markup.IComponentConnector, System.Windows.Markup.IStyleConnector {
+	public partial class MainWindow : Window {
 		private void SetDialerSipUriPadActive() {
 			// The SIP pad and the keypad are shown one at a time. The flash button belongs to the
 			// keypad and is hidden with it.

@@ -16,7 +16,7 @@ using Microsoft.Win32;
 
 namespace LorneDex
 {
-    public partial class MainWindow : System.Windows.Window, System.Windows.Markup.IComponentConnector, System.Windows.Markup.IStyleConnector
+    public partial class MainWindow : Window
     {
 
         /// <summary>
