@@ -17,12 +17,12 @@ namespace LorneDex {
 			this.btnFlashLightning.Visibility = Visibility.Hidden;
 			BrushConverter brushConverter = new BrushConverter();
 			Brush brush = null;
-			brush = (brushConverter.ConvertFromString(this._sDialerDialerButtonContentNonActiveColor) as Brush);
-			((this.btnSelectDialer.Content as Label)).FontWeight = FontWeights.Normal;
-			((this.btnSelectDialer.Content as Label)).Foreground = brush;
-			brush = (brushConverter.ConvertFromString(this._sDialerButtonContentActiveColor) as Brush);
-			((this.btnSelectSipUri.Content as Label)).FontWeight = FontWeights.Bold;
-			((this.btnSelectSipUri.Content as Label)).Foreground = brush;
+			brush = brushConverter.ConvertFromString(this._sDialerDialerButtonContentNonActiveColor) as Brush;
+			(this.btnSelectDialer.Content as Label).FontWeight = FontWeights.Normal;
+			(this.btnSelectDialer.Content as Label).Foreground = brush;
+			brush = brushConverter.ConvertFromString(this._sDialerButtonContentActiveColor) as Brush;
+			(this.btnSelectSipUri.Content as Label).FontWeight = FontWeights.Bold;
+			(this.btnSelectSipUri.Content as Label).Foreground = brush;
 			// The text box is made focusable before Focus is called, so focus can move to it.
 			this.txtbSIPURI.Focusable = true;
 			this.txtbSIPURI.Focus();
@@ -46,20 +46,20 @@ namespace LorneDex {
 					}
 					// Index 0 is the fallback. If no phone entry matches sPhoneNumber, the
 					// contact's first phone entry is written to the active call.
-					int num = 0;
+					int iPhoneEntryIndex = 0;
 					if (this._lstPhoneBookContacts.FindIndex((Contact x) => x.Id == iContactID) >= 0) {
 						contact = (from x in this._lstPhoneBookContacts
 								   where x.Id == iContactID
 								   select x).Single<Contact>();
-						int num2 = 0;
+						int iIndex = 0;
 						foreach (PhoneEntry phoneEntry in contact.LstPhoneEntries) {
 							// string.Compare is case-sensitive and compares the text exactly,
 							// spaces included, so "555 1234" does not match "5551234".
 							if (string.Compare(phoneEntry.PhoneNumber, sPhoneNumber) == 0) {
-								num = num2;
+								iPhoneEntryIndex = iIndex;
 								break;
 							}
-							num2++;
+							iIndex++;
 						}
 					}
 					// Both the dial-tone item and the phone-book contact must be found before
@@ -67,33 +67,33 @@ namespace LorneDex {
 					// was.
 					if (activeCall != null && contact != null) {
 						activeCall.CallName = contact.Name;
-						activeCall.CallPhone = contact.LstPhoneEntries[num].PhoneNumber;
-						activeCall.CallPhoneType = EnumEx.GetDescription(contact.LstPhoneEntries[num].EnPhoneType);
+						activeCall.CallPhone = contact.LstPhoneEntries[iPhoneEntryIndex].PhoneNumber;
+						activeCall.CallPhoneType = EnumEx.GetDescription(contact.LstPhoneEntries[iPhoneEntryIndex].EnPhoneType);
 						activeCall.ContactId = contact.Id;
 						activeCall.IsCallerIdentified = true;
 						activeCall.CompanyName = contact.Company;
 					}
 				} else if (iContactID < 0) {
-					ActiveCall activeCall2 = null;
+					ActiveCall activeCall = null;
 					if (this._lstActiveCalls.FindIndex((ActiveCall i) => i.EnLinePartyState == LinePartyState.enDIAL_TONE || i.EnLinePartyState == LinePartyState.enTRANSFERRING_DIAL_TONE || i.EnLinePartyState == LinePartyState.enBLIND_TRANSFERRING_DIAL_TONE) >= 0) {
-						activeCall2 = (from i in this._lstActiveCalls
+						activeCall = (from i in this._lstActiveCalls
 									   where i.EnLinePartyState == LinePartyState.enDIAL_TONE || i.EnLinePartyState == LinePartyState.enTRANSFERRING_DIAL_TONE || i.EnLinePartyState == LinePartyState.enBLIND_TRANSFERRING_DIAL_TONE
 									   select i).Single<ActiveCall>();
 					}
-					if (activeCall2 != null) {
+					if (activeCall != null) {
 						// -1 is the default and means "no parent". Only a real parent id triggers
 						// the parent-based phone-book search.
 						if (iContactParentID != -1) {
-							Contact contact2 = null;
+							Contact contact = null;
 							int parentPhoneEntryIndex = 0;
-							if (this.FindContactInPhoneBookByParentId(sPhoneNumber, iContactParentID, out contact2, out parentPhoneEntryIndex)) {
-								activeCall2.CallName = contact2.Name;
-								activeCall2.CallPhone = contact2.LstPhoneEntries[parentPhoneEntryIndex].PhoneNumber;
-								activeCall2.CallPhoneType = EnumEx.GetDescription(contact2.LstPhoneEntries[parentPhoneEntryIndex].EnPhoneType);
-								activeCall2.EnCallHistoryType = CallHistoryType.enPlaced;
-								activeCall2.AddCallActiveTimer();
-								activeCall2.ContactId = contact2.Id;
-								activeCall2.IsCallerIdentified = true;
+							if (this.FindContactInPhoneBookByParentId(sPhoneNumber, iContactParentID, out contact, out parentPhoneEntryIndex)) {
+								activeCall.CallName = contact.Name;
+								activeCall.CallPhone = contact.LstPhoneEntries[parentPhoneEntryIndex].PhoneNumber;
+								activeCall.CallPhoneType = EnumEx.GetDescription(contact.LstPhoneEntries[parentPhoneEntryIndex].EnPhoneType);
+								activeCall.EnCallHistoryType = CallHistoryType.enPlaced;
+								activeCall.AddCallActiveTimer();
+								activeCall.ContactId = contact.Id;
+								activeCall.IsCallerIdentified = true;
 								// A parent match returns here, so the call-log fallback below is
 								// skipped.
 								return;
@@ -102,12 +102,12 @@ namespace LorneDex {
 						// The fallback uses the stored call-log number and name. ContactId -1
 						// marks the call as not tied to a phone-book contact.
 						if (!string.IsNullOrEmpty(this._sCallLogNumber)) {
-							activeCall2.CallName = this._sCallLogDispalyName;
-							activeCall2.CallPhone = this._sCallLogNumber;
-							activeCall2.CallPhoneType = "";
-							activeCall2.ContactId = -1;
-							activeCall2.EnCallHistoryType = CallHistoryType.enPlaced;
-							activeCall2.IsCallerIdentified = true;
+							activeCall.CallName = this._sCallLogDispalyName;
+							activeCall.CallPhone = this._sCallLogNumber;
+							activeCall.CallPhoneType = "";
+							activeCall.ContactId = -1;
+							activeCall.EnCallHistoryType = CallHistoryType.enPlaced;
+							activeCall.IsCallerIdentified = true;
 						}
 					}
 				}
@@ -155,16 +155,16 @@ namespace LorneDex {
 				}
 				if (!this._bChooseCallForwardedContact) {
 					if (contact.LstPhoneEntries.Count > 1) {
-						SelectPhoneEntry selectPhoneEntry2 = new SelectPhoneEntry();
-						selectPhoneEntry2.ListPhoneEntries.ItemsSource = contact.LstPhoneEntries;
-						ICollectionView defaultView2 = CollectionViewSource.GetDefaultView(selectPhoneEntry2.ListPhoneEntries.ItemsSource);
-						defaultView2.SortDescriptions.Add(new SortDescription("IsDefaultNumber", ListSortDirection.Descending));
-						defaultView2.SortDescriptions.Add(new SortDescription("PhoneNumber", ListSortDirection.Ascending));
-						defaultView2.Refresh();
-						selectPhoneEntry2.Owner = this;
-						selectPhoneEntry2.ShowDialog();
-						if (selectPhoneEntry2.DialogResult.Value) {
-							this.Call(selectPhoneEntry2.SelectedEntry.PhoneNumber, contact.Id, contact.ParentId);
+						SelectPhoneEntry selectPhoneEntry = new SelectPhoneEntry();
+						selectPhoneEntry.ListPhoneEntries.ItemsSource = contact.LstPhoneEntries;
+						ICollectionView defaultView = CollectionViewSource.GetDefaultView(selectPhoneEntry.ListPhoneEntries.ItemsSource);
+						defaultView.SortDescriptions.Add(new SortDescription("IsDefaultNumber", ListSortDirection.Descending));
+						defaultView.SortDescriptions.Add(new SortDescription("PhoneNumber", ListSortDirection.Ascending));
+						defaultView.Refresh();
+						selectPhoneEntry.Owner = this;
+						selectPhoneEntry.ShowDialog();
+						if (selectPhoneEntry.DialogResult.Value) {
+							this.Call(selectPhoneEntry.SelectedEntry.PhoneNumber, contact.Id, contact.ParentId);
 							return;
 						}
 					} else {
@@ -176,47 +176,47 @@ namespace LorneDex {
 					// so even a cancelled pick returns the next double-click to normal dialling.
 					this._bChooseCallForwardedContact = false;
 					if (contact.LstPhoneEntries.Count > 1) {
-						SelectPhoneEntry selectPhoneEntry3 = new SelectPhoneEntry();
-						selectPhoneEntry3.ListPhoneEntries.ItemsSource = contact.LstPhoneEntries;
-						ICollectionView defaultView3 = CollectionViewSource.GetDefaultView(selectPhoneEntry3.ListPhoneEntries.ItemsSource);
-						defaultView3.SortDescriptions.Add(new SortDescription("IsDefaultNumber", ListSortDirection.Descending));
-						defaultView3.SortDescriptions.Add(new SortDescription("PhoneNumber", ListSortDirection.Ascending));
-						defaultView3.Refresh();
-						selectPhoneEntry3.Owner = this;
-						selectPhoneEntry3.ShowDialog();
-						if (selectPhoneEntry3.DialogResult.Value) {
+						SelectPhoneEntry selectPhoneEntry = new SelectPhoneEntry();
+						selectPhoneEntry.ListPhoneEntries.ItemsSource = contact.LstPhoneEntries;
+						ICollectionView defaultView = CollectionViewSource.GetDefaultView(selectPhoneEntry.ListPhoneEntries.ItemsSource);
+						defaultView.SortDescriptions.Add(new SortDescription("IsDefaultNumber", ListSortDirection.Descending));
+						defaultView.SortDescriptions.Add(new SortDescription("PhoneNumber", ListSortDirection.Ascending));
+						defaultView.Refresh();
+						selectPhoneEntry.Owner = this;
+						selectPhoneEntry.ShowDialog();
+						if (selectPhoneEntry.DialogResult.Value) {
 							// Spaces are stripped, so "555 123" is shown in the forward field as
 							// "555123".
-							string str = selectPhoneEntry3.SelectedEntry.PhoneNumber.Replace(" ", "");
+							string phoneNumber = selectPhoneEntry.SelectedEntry.PhoneNumber.Replace(" ", "");
 							// For an expanded contact, the name is rebuilt from its parts instead
 							// of using Name.
 							if (!contact.IsExpanded) {
-								this.txtbForwardCallsTo.Text = contact.Name + " " + str;
+								this.txtbForwardCallsTo.Text = contact.Name + " " + phoneNumber;
 							} else {
-								string text = string.Empty;
+								string displayName = string.Empty;
 								if (string.IsNullOrEmpty(contact.MiddleName)) {
 									// One trailing character is dropped from FirstName and from
 									// LastName. For example, "Anna," becomes "Anna". MiddleName is
 									// used as stored.
-									text = contact.FirstName.Remove(contact.FirstName.Length - 1) + " " + contact.LastName.Remove(contact.LastName.Length - 1);
+									displayName = contact.FirstName.Remove(contact.FirstName.Length - 1) + " " + contact.LastName.Remove(contact.LastName.Length - 1);
 								} else {
-									text = contact.FirstName.Remove(contact.FirstName.Length - 1) + " " + contact.MiddleName + " " + contact.LastName.Remove(contact.LastName.Length - 1);
+									displayName = contact.FirstName.Remove(contact.FirstName.Length - 1) + " " + contact.MiddleName + " " + contact.LastName.Remove(contact.LastName.Length - 1);
 								}
-								this.txtbForwardCallsTo.Text = text + " " + str;
+								this.txtbForwardCallsTo.Text = displayName + " " + phoneNumber;
 							}
 						}
 					} else {
-						string str2 = contact.PhoneNumber.Replace(" ", "");
+						string phoneNumber = contact.PhoneNumber.Replace(" ", "");
 						if (!contact.IsExpanded) {
-							this.txtbForwardCallsTo.Text = contact.Name + " " + str2;
+							this.txtbForwardCallsTo.Text = contact.Name + " " + phoneNumber;
 						} else {
-							string text2 = string.Empty;
+							string displayName = string.Empty;
 							if (string.IsNullOrEmpty(contact.MiddleName)) {
-								text2 = contact.FirstName.Remove(contact.FirstName.Length - 1) + " " + contact.LastName.Remove(contact.LastName.Length - 1);
+								displayName = contact.FirstName.Remove(contact.FirstName.Length - 1) + " " + contact.LastName.Remove(contact.LastName.Length - 1);
 							} else {
-								text2 = contact.FirstName.Remove(contact.FirstName.Length - 1) + " " + contact.MiddleName + " " + contact.LastName.Remove(contact.LastName.Length - 1);
+								displayName = contact.FirstName.Remove(contact.FirstName.Length - 1) + " " + contact.MiddleName + " " + contact.LastName.Remove(contact.LastName.Length - 1);
 							}
-							this.txtbForwardCallsTo.Text = text2 + " " + str2;
+							this.txtbForwardCallsTo.Text = displayName + " " + phoneNumber;
 						}
 					}
 					// After a forward target is chosen, the phone-book and favourites buttons
@@ -282,8 +282,8 @@ namespace LorneDex {
 				if ((sender as ComboBox).SelectedItem is SortEntry) {
 					CollectionViewSource.GetDefaultView(this.lstviewCallLog.ItemsSource).Refresh();
 				}
-			} catch (Exception e2) {
-				this._logger.LogException(e2);
+			} catch (Exception ex) {
+				this._logger.LogException(ex);
 			}
 		}
 		private void FillSettingsListView() {
@@ -374,13 +374,13 @@ namespace LorneDex {
 			}
 			// While the password dialog is open, the settings button stays checked and the phone
 			// controls are dimmed.
-			this.btnSettingsPassSet.IsChecked = new bool?(true);
+			this.btnSettingsPassSet.IsChecked = true;
 			this.cnvPhoneControls.Opacity = 0.3;
-			bool? flag = new CheckSecurityPassWindow(this._Settings.SecurityPassword) {
+			bool? passwordAccepted = new CheckSecurityPassWindow(this._Settings.SecurityPassword) {
 				Owner = this
 			}.ShowDialog();
 			// A null result, where the dialog closes without a result, counts as a failed check.
-			if (flag.HasValue ? flag.GetValueOrDefault() : false) {
+			if (passwordAccepted == true) {
 				this.ShowSettingsCanvas();
 			} else {
 				// A failed or cancelled password check runs the normal close path, so the screen
