@@ -126,22 +126,22 @@ namespace LorneDex
         /// </summary>
         private void AnimateHideSettingsMenue()
         {
-            DoubleAnimation _animationShow = new DoubleAnimation();
-            _animationShow.To = 1;
-            _animationShow.Duration = new Duration(TimeSpan.FromMilliseconds(300));
-            _animationShow.RepeatBehavior = new RepeatBehavior(1);
-            _animationShow.AutoReverse = false;
+            DoubleAnimation _animationHide = new DoubleAnimation();
+            _animationHide.To = 1;
+            _animationHide.Duration = new Duration(TimeSpan.FromMilliseconds(300));
+            _animationHide.RepeatBehavior = new RepeatBehavior(1);
+            _animationHide.AutoReverse = false;
             // The Completed handler removes the animation and writes the final width. Without it,
             // the animated value would keep overriding later local Width assignments.
-            _animationShow.Completed += new EventHandler(animationHideSettingsMenue_Completed);
-            grdSettingsMenueList.BeginAnimation(WidthProperty, _animationShow);
+            _animationHide.Completed += new EventHandler(animationHideSettingsMenue_Completed);
+            grdSettingsMenueList.BeginAnimation(WidthProperty, _animationHide);
         }
 
         /// <summary>
         /// This slides the menu back out to 480 wide. The settings sub-grids it covers are hidden
         /// once the animation finishes.
         /// </summary>
-        private void AnimateShowSettingsMwnue()
+        private void AnimateShowSettingsMenue()
         {
             //Clear the select profile first
             lstviewSettings.SelectedIndex = -1;

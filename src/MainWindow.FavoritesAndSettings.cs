@@ -446,7 +446,7 @@ namespace LorneDex {
 						// The main menu uses the darker frame colour. Sub-pages use the lighter
 						// one, and the hide branches restore the darker one.
 						this.SetSettingsFrameColor("#e1dfd6");
-						this.AnimateShowSettingsMwnue();
+						this.AnimateShowSettingsMenue();
 						return;
 					}
 					this.AnimateHideSettingsMenue();
