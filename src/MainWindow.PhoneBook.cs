@@ -56,10 +56,10 @@ namespace LorneDex
                         // Keeps the first entry marked as default and clears the flag on any later
                         // ones. If none is marked, the first entry becomes the default, and a
                         // contact with no entries is left as it is.
-                        bool bFlag = false;
+                        bool bDefaultFound = false;
                         for (int i = 0; i < contact.LstPhoneEntries.Count; i++)
                         {
-                            if (bFlag)
+                            if (bDefaultFound)
                             {
                                 if (contact.LstPhoneEntries[i].IsDefaultNumber)
                                     contact.LstPhoneEntries[i].IsDefaultNumber = false;
@@ -68,11 +68,11 @@ namespace LorneDex
                             {
                                 if (contact.LstPhoneEntries[i].IsDefaultNumber)
                                 {
-                                    bFlag = true;
+                                    bDefaultFound = true;
                                 }
                             }
                         }
-                        if (!bFlag && contact.LstPhoneEntries.Count > 0)
+                        if (!bDefaultFound && contact.LstPhoneEntries.Count > 0)
                             contact.LstPhoneEntries[0].IsDefaultNumber = true;
                     }
                     
@@ -642,7 +642,7 @@ namespace LorneDex
         {
             item = new ActiveCall();
             item.ID = iLineParty;
-            bool bFlag = false;
+            bool bContactFound = false;
 
             Contact contactFromBook = null;
             int iIndex = 0;
@@ -662,11 +662,11 @@ namespace LorneDex
                 int iIndexToStoreAniInPbook = _lstPhoneBookContacts.FindIndex(x => x.Id == _iOutboundContactId);
                 if (iIndexToStoreAniInPbook < 0)
                 {
-                    bFlag = false;
+                    bContactFound = false;
                 }
                 else
                 {
-                    bFlag = true;
+                    bContactFound = true;
                     contactFromBook = _lstPhoneBookContacts.Single(x => x.Id == _iOutboundContactId);
                     int i = 0;
                     foreach (PhoneEntry phoneItem in contactFromBook.LstPhoneEntries)
@@ -684,11 +684,11 @@ namespace LorneDex
             {
                 if (_iOutboundContactParentId != -1)
                 {
-                    bFlag = FindContactInPhoneBookByParentId(strPhoneNumber, _iOutboundContactParentId, out contactFromBook, out iIndex);
+                    bContactFound = FindContactInPhoneBookByParentId(strPhoneNumber, _iOutboundContactParentId, out contactFromBook, out iIndex);
                 }
                 else
                 {
-                    bFlag = FindContactInPhoneBookByNumber(strPhoneNumber, out contactFromBook, out iIndex);
+                    bContactFound = FindContactInPhoneBookByNumber(strPhoneNumber, out contactFromBook, out iIndex);
                 }
             }
 
@@ -698,7 +698,7 @@ namespace LorneDex
             _iOutboundContactId = -1;
             _iOutboundContactParentId = -1;
 
-            if (bFlag)
+            if (bContactFound)
             {
                 item.CallName = contactFromBook.Name;
                 item.CallPhone = contactFromBook.LstPhoneEntries[iIndex].PhoneNumber;
@@ -837,7 +837,7 @@ namespace LorneDex
                     btnDND.IsEnabled = true;
 
                     // Volume up/down.
-                    bool bFlag = true;
+                    bool bVolumeEnabled = true;
                     // With a speaker group, the volume buttons need only a group name. Otherwise
                     // they need a minimum, a maximum and at least one volume press or release
                     // command.
@@ -845,26 +845,26 @@ namespace LorneDex
                     {
                         if (string.IsNullOrEmpty(_activeConnection.SpearkerGroupName))
                         {
-                            bFlag = false;
+                            bVolumeEnabled = false;
                         }
                     }
                     else
                     {
                         if (string.IsNullOrEmpty(txtbVolumeMax.Text) || string.IsNullOrEmpty(txtbVolumeMin.Text))
                         {
-                            bFlag = false;
+                            bVolumeEnabled = false;
                         }
                         else if (string.IsNullOrEmpty(VolumeUpPress.Text) &&
                                  string.IsNullOrEmpty(VolumeUpRelease.Text) &&
                                  string.IsNullOrEmpty(VolumeDownPress.Text) &&
                                  string.IsNullOrEmpty(VolumeDownRelease.Text))
                         {
-                            bFlag = false;
+                            bVolumeEnabled = false;
                         }
 
                         
                     }
-                    btnVolumeUp.IsEnabled = btnVolumeDown.IsEnabled = bFlag;
+                    btnVolumeUp.IsEnabled = btnVolumeDown.IsEnabled = bVolumeEnabled;
 
                     // IsUser Buttons enabled
                     btnInCallUser1Telco.Visibility = btnInCallUser1.Visibility = btnUser1.Visibility = _activeConnection.LstCustomCommands[0].IsEnabled ? Visibility.Visible : Visibility.Hidden;
