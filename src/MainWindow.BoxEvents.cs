@@ -417,8 +417,6 @@ namespace LorneDex {
                                 this.btnNavigateHome.Visibility = Visibility.Visible;
                                 (this.btnCallForwarding.Template.FindName("image", this.btnCallForwarding) as Image).Source = this.ConvertBitmap(Properties.Resources.Forward_64);
 
-                                String cmd = CmdProvider.getInquireActivePartiesCmd(1, DialerPhoneType.enVoIP);
-
                                 this._BoxManager._Socket_SendMessage(CmdProvider.getInquireActivePartiesCmd(1, DialerPhoneType.enVoIP), true);
                                 return;
                             }
@@ -538,7 +536,7 @@ namespace LorneDex {
                         // applied, so the result can be compared afterwards to spot an added or
                         // removed call.
                         int nSelectedActItem     = this.lstbActiveCalls.SelectedIndex;
-                        int lstActiveCallsNumber = this._lstActiveCalls.Count();
+                        int nActiveCallsCount    = this._lstActiveCalls.Count();
 
                         if (_activeConnection.PhoneType == DialerPhoneType.enVoIP)
                         {
@@ -659,14 +657,14 @@ namespace LorneDex {
                                     case CustomUserUIactions.enAssignedTransfer:
                                     case CustomUserUIactions.enBlindTransfer:
                                         bool bTransferIsPressed = false;
-                                        foreach(ActiveCall je in this._lstActiveCalls)
+                                        foreach(ActiveCall call in this._lstActiveCalls)
                                         {
                                             // A party already dialing means a transfer is under
                                             // way. The favourites tab is then not forced, so the
                                             // user's current view stays.
-                                            if (je.EnLinePartyState == LinePartyState.enDIALING || 
-                                                je.EnLinePartyState == LinePartyState.enTRANSFERRING_DIALING ||
-                                                je.EnLinePartyState == LinePartyState.enBLIND_TRANSFERRING_DIALING)
+                                            if (call.EnLinePartyState == LinePartyState.enDIALING || 
+                                                call.EnLinePartyState == LinePartyState.enTRANSFERRING_DIALING ||
+                                                call.EnLinePartyState == LinePartyState.enBLIND_TRANSFERRING_DIALING)
                                             {  
                                                     bTransferIsPressed = true;
                                                     break;
@@ -717,7 +715,7 @@ namespace LorneDex {
                             // A changed count selects the newest call, which is the last in the
                             // list. An unchanged count restores the previous selection. Soft keys
                             // always follow the selected call.
-                            if (lstActiveCallsNumber != _lstActiveCalls.Count)
+                            if (nActiveCallsCount != _lstActiveCalls.Count)
                             {
                                 this.lstbActiveCalls.SelectedIndex = _lstActiveCalls.Count - 1;
                                 this._activeCallSelectedItem = _lstActiveCalls.Last();
