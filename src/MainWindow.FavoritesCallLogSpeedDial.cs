@@ -446,7 +446,7 @@ namespace LorneDex
                             {
                                 // When two entries share a slot, the last one in phonebook order
                                 // wins.
-                                _lstSdeedDialMap[entry.SpdDial] = entry.PhoneNumber;
+                                _lstSpeedDialMap[entry.SpdDial] = entry.PhoneNumber;
                             }
                         }
                     }
@@ -473,7 +473,7 @@ namespace LorneDex
                     if (entry.SpdDial > 0)
                     {
                         speedDialsToDisable.Add(entry.SpdDial);
-                        _lstSdeedDialMap[entry.SpdDial] = entry.PhoneNumber;
+                        _lstSpeedDialMap[entry.SpdDial] = entry.PhoneNumber;
                     }
                 }
                 foreach (Contact contact in _lstPhoneBookContacts)

@@ -99,15 +99,15 @@ namespace LorneDex
 
             // Keys 1 through 9 must exist before GenerateSpeedDialMap runs. Dictionary.Add throws
             // on a key already present, so these lines assume the map starts empty.
-            _lstSdeedDialMap.Add(1, "");
-            _lstSdeedDialMap.Add(2, "");
-            _lstSdeedDialMap.Add(3, "");
-            _lstSdeedDialMap.Add(4, "");
-            _lstSdeedDialMap.Add(5, "");
-            _lstSdeedDialMap.Add(6, "");
-            _lstSdeedDialMap.Add(7, "");
-            _lstSdeedDialMap.Add(8, "");
-            _lstSdeedDialMap.Add(9, "");
+            _lstSpeedDialMap.Add(1, "");
+            _lstSpeedDialMap.Add(2, "");
+            _lstSpeedDialMap.Add(3, "");
+            _lstSpeedDialMap.Add(4, "");
+            _lstSpeedDialMap.Add(5, "");
+            _lstSpeedDialMap.Add(6, "");
+            _lstSpeedDialMap.Add(7, "");
+            _lstSpeedDialMap.Add(8, "");
+            _lstSpeedDialMap.Add(9, "");
 
             GenerateSpeedDialMap();
 

@@ -733,7 +733,7 @@ namespace LorneDex
             Contact contactObj = (sender as Button).DataContext as Contact;
             if (contactObj != null)
             {
-                AddEditContactEntry addedit = new AddEditContactEntry(_lstSdeedDialMap);
+                AddEditContactEntry addedit = new AddEditContactEntry(_lstSpeedDialMap);
                 addedit.Owner = this;
                 addedit.LoadContactDetails(contactObj);
                 bool? result = addedit.ShowDialog();
@@ -804,7 +804,7 @@ namespace LorneDex
 
                 if (contactObj != null)
                 {
-                    AddEditContactEntry addedit = new AddEditContactEntry(_lstSdeedDialMap);
+                    AddEditContactEntry addedit = new AddEditContactEntry(_lstSpeedDialMap);
                     addedit.Owner = this;
                     addedit.LoadContactDetails(contactObj);
                     bool? result = addedit.ShowDialog();

@@ -923,7 +923,7 @@ namespace LorneDex
         /// </summary>
         private void btnPhoneBookAdd_Click(object sender, RoutedEventArgs e)
         {
-            AddEditContactEntry addContactW = new AddEditContactEntry(_lstSdeedDialMap);
+            AddEditContactEntry addContactW = new AddEditContactEntry(_lstSpeedDialMap);
             addContactW.Owner = this;
             if (addContactW.ShowDialog() == true)
             {

@@ -50,7 +50,7 @@ namespace LorneDex
         VolumeControlWindow _dlgVolumeControl;
         TimpanogosBoxManager _BoxManager;
         HandlerCmdArgs _HandlerCmdArgs = new HandlerCmdArgs();
-        Dictionary<int, string> _lstSdeedDialMap = new Dictionary<int, string>();
+        Dictionary<int, string> _lstSpeedDialMap = new Dictionary<int, string>();
 
         string _sDialerButtonContentActiveColor = "#f77857";
         string _sDialerButtonContentNonActiveColor = "#E1DFDB";
