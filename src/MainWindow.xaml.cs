@@ -139,7 +139,6 @@ namespace LorneDex
             _BoxManager._specialNotificationReceived += new BoxSpecialNotificationsEventHandler(_BoxManager__specialNotificationReceived);
             _logger.LogInfoMessage("Dialer engine object created.");
 
-            Assembly myAssembly = Assembly.GetExecutingAssembly();
             AppTest.Start();
         }
         #endregion Constructor
