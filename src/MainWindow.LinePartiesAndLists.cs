@@ -470,11 +470,11 @@ namespace LorneDex
             this.sortPhoneBookListView.ItemsSource = lst;
             this.sortPhoneBookListView.SelectedIndex = 0;
 
-            List<SortEntry> lstFav = new List<SortEntry>();
-            lstFav.Add(new SortEntry { Id = 0, Name = LorneDex.Properties.Resources.sResSortItemAll });
-            lstFav.Add(new SortEntry { Id = 1, Name = LorneDex.Properties.Resources.sResSortItemMissed });
-            lstFav.Add(new SortEntry { Id = 2, Name = LorneDex.Properties.Resources.sResSortItemPlaced });
-            lstFav.Add(new SortEntry { Id = 3, Name = LorneDex.Properties.Resources.sResSortItemReceived });
+            List<SortEntry> lstCallLogSort = new List<SortEntry>();
+            lstCallLogSort.Add(new SortEntry { Id = 0, Name = LorneDex.Properties.Resources.sResSortItemAll });
+            lstCallLogSort.Add(new SortEntry { Id = 1, Name = LorneDex.Properties.Resources.sResSortItemMissed });
+            lstCallLogSort.Add(new SortEntry { Id = 2, Name = LorneDex.Properties.Resources.sResSortItemPlaced });
+            lstCallLogSort.Add(new SortEntry { Id = 3, Name = LorneDex.Properties.Resources.sResSortItemReceived });
 
             List<SortEntry> lstConnection = new List<SortEntry>();
             lstConnection.Add(new SortEntry { Id = 0, Name = "Connection Name", Description = "A - Z" });
@@ -484,8 +484,8 @@ namespace LorneDex
 
 
             // The call log dropdown and the call log sort list share one list of entries.
-            ddlCallLogSort.ItemsSource = lstFav;
-            this.sortCallLogListView.ItemsSource = lstFav;
+            ddlCallLogSort.ItemsSource = lstCallLogSort;
+            this.sortCallLogListView.ItemsSource = lstCallLogSort;
             this.sortCallLogListView.SelectedIndex = 0;
             ddlCallLogSort.SelectedIndex = 0;
 
