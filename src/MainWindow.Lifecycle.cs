@@ -488,8 +488,7 @@ namespace LorneDex
             _BoxManager._onlineStateChanged -= _BoxManager__onlineStateChanged;
              
             _BoxManager._Socket_Disconnect(_activeConnection);
-            String sDefDirectory = GetDefaultDirectory();
-            SaveAllXmlFiles(sDefDirectory);
+            SaveAllXmlFiles(GetDefaultDirectory());
             // Nulling the manager happens after all saving, so nothing later in closing may use
             // it.
             _BoxManager = null;
