@@ -786,17 +786,17 @@ namespace LorneDex
         {
 
             Button btn = sender as Button;
-            var tag = btn.DataContext as Contact;
+            var rowContact = btn.DataContext as Contact;
 
-            if (tag != null)
+            if (rowContact != null)
             {
                 Contact contactObj = null;
-                if (tag != null)
+                if (rowContact != null)
                 {
                     int pos = 0;
                     // Buttons are bound to expanded rows, so the owning contact is found through
                     // ParentId rather than the row itself.
-                    pos = _lstPhoneBookContacts.FindIndex(x => x.Id == tag.ParentId);
+                    pos = _lstPhoneBookContacts.FindIndex(x => x.Id == rowContact.ParentId);
 
                     if (pos >= 0)
                         contactObj = _lstPhoneBookContacts[pos];
@@ -835,14 +835,14 @@ namespace LorneDex
             try
             {
                 Button btn = sender as Button;
-                var tag = btn.DataContext as Contact;
-                if (tag != null)
+                var rowContact = btn.DataContext as Contact;
+                if (rowContact != null)
                 {
                     Contact contactObj = null;
-                    if (tag != null)
+                    if (rowContact != null)
                     {
                         int pos = 0;
-                        pos = _lstPhoneBookContacts.FindIndex(x => x.Id == tag.ParentId);
+                        pos = _lstPhoneBookContacts.FindIndex(x => x.Id == rowContact.ParentId);
 
                         if (pos >= 0)
                             contactObj = _lstPhoneBookContacts[pos];
