@@ -118,7 +118,7 @@ namespace LorneDex {
 		/// <summary>
 		/// The action depends on the app state. In add-new-call mode the new number is dialled. In
 		/// idle mode, or on a telco connection, the contact is added to favourites, dialled, or
-		/// used as a call-forward target. In off-hook mode on a ViewStation connection it is added
+		/// used as a call-forward target. In off-hook mode on a VoIP connection it is added
 		/// to favourites or dialled directly.
 		/// </summary>
 		protected void HandleFavouritesItemDoubleClick(object sender, MouseButtonEventArgs e) {
